@@ -161,6 +161,8 @@ public class CBackground
 		StaticNight,
 		StaticRain,
 		ParralaxFront,
-		ParralaxBack
+		ParralaxBack,
+		Parallax = ParralaxFront,
+		ParallaxBig = ParralaxBack
 	}
 }

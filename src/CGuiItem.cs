@@ -38,7 +38,7 @@ public class CGuiItem : CGui
         m_bmpItem = new CGuiBitmapTile(screen, this);
         m_bmpItem.m_scale = 0.55f;
         // Count text sits 22 below the slot center.
-        m_txtNb = new CGuiText(screen, this, y: -22, str: string.Empty, size: 25, color: GColors.Enum.Blue, shadow: true);
+        m_txtNb = new CGuiText(screen, this, y: -22, txt: string.Empty, textSize: 25, c: GColors.Enum.Blue, shadow: true);
         m_bmpAdditionnal = new CGuiBitmap(m_screen, this);
         m_bmpAdditionnal.SetVisible(false);
     }
@@ -55,7 +55,7 @@ public class CGuiItem : CGui
     public void SetTxtAdditionnal(int value = -1, int x = 0, int y = 0)
     {
         if (m_txtAdditionnal == null)
-            m_txtAdditionnal = new CGuiText(m_screen, this, x: x, y: y, size: 30, color: GColors.Enum.Gray170, shadow: true);
+            m_txtAdditionnal = new CGuiText(m_screen, this, x: x, y: y, textSize: 30, c: GColors.Enum.Gray170, shadow: true);
 
         m_txtAdditionnal.SetVisible(value >= 0);
         if (value >= 0 && m_txtAdditionnal.m_str.IsModified(value))

@@ -44,7 +44,7 @@ public class CItem_Machine : CItemCell
 			if (d > 0 && d < 0.1f)
 			{
 				SSingletonScreen<SScreenMessages>.Inst.AddMessage(SLoc.GetText("MESSAGE_TELEPORTER_COOLING"), SScreenMessages.MessageType.Red, Vector2.up * 300, 1.5f,
-					t:0.1f, fadeIn:0.3f);
+					fadein:0.1f, fadeout:0.3f);
 			}
 			else if (SWorld.Grid[pos.x, pos.y].m_electricity != 0)
 			{
@@ -75,7 +75,7 @@ public class CItem_Machine : CItemCell
 				else
 				{
 					SSingletonScreen<SScreenMessages>.Inst.AddMessage(SLoc.GetText("MESSAGE_TELEPORT_NOT_FOUND"), SScreenMessages.MessageType.Red, Vector2.up * 300, 1.5f,
-						t : 0.1f, fadeIn: 0.3f);
+						fadein : 0.1f, fadeout: 0.3f);
 				}
 			}
 		}
@@ -92,7 +92,7 @@ public class CItem_Machine : CItemCell
 			if (!allRocketPartsPlaced)
 			{
 				SSingletonScreen<SScreenMessages>.Inst.AddMessage(SLoc.GetText("MESSAGE_ROCKET_UNFINISHED"), SScreenMessages.MessageType.Red, Vector2.up * 300, 1.5f,
-					t: 0.1f, fadeIn: 0.3f);
+					fadein: 0.1f, fadeout: 0.3f);
 			}
             else
             {

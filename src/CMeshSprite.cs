@@ -31,7 +31,7 @@ public class CMeshSprite : CMesh<CMeshSprite>
         return Draw(guiRect.center, guiRect.size, sprite, color, angle, false);
     }
 
-	public void DrawTile(CTile tile, float frame, Vector3 posCenter, bool inverseX = false, float angleRad = 0, float scale = 1, float alpha = 1)
+	public void DrawTile(CTile tile, float frame, Vector3 posCenter, bool inverseX = false, float angle = 0, float scale = 1, float alpha = 1, float scaleY = 1)
 	{
 		if(tile == null)
 			return;
@@ -39,7 +39,8 @@ public class CMeshSprite : CMesh<CMeshSprite>
         int imageIndex				= (int)frame % tile.m_nbImages;
         Sprite sprite				= tile.m_sprites[imageIndex].Sprite;
 
-		Draw(posCenter, scale, sprite, new Color(1, 1, 1, alpha), angleRad * Mathf.Rad2Deg, true, inverseX);
+		Draw(posCenter, scale, sprite, new Color(1, 1, 1, alpha), angle * Mathf.Rad2Deg, true, inverseX);
+		m_go.transform.localScale	= new Vector3(m_go.transform.localScale.x, m_go.transform.localScale.y * scaleY, 1.0f);
 	}
 
     /// <summary>

@@ -26,7 +26,7 @@ public class CMeshText : CMesh<CMeshText>
         return Draw(text, guiPos * 0.01f, size * 0.01f, anchor, color, style, textAlign, richText);
     }
 
-    public CMeshText Draw(string text, Vector2 pos, float size = 1f, EAnchor anchor = EAnchor.Center, Color color = new Color(), FontStyle style = FontStyle.Normal, TextAlignment textAlign = TextAlignment.Center, bool richText = false)
+    public CMeshText Draw(string text, Vector2 pos, float size = 1f, EAnchor center = EAnchor.Center, Color color = new Color(), FontStyle type = FontStyle.Normal, TextAlignment align = TextAlignment.Center, bool richText = false)
     {
         // Null or empty text draws nothing and returns null, so callers must check before
         // chaining.
@@ -41,9 +41,9 @@ public class CMeshText : CMesh<CMeshText>
         // character size of 0.03125.
         m_textMesh.characterSize = size * 0.15625f;
         m_textMesh.color = color;
-        m_textMesh.anchor = (TextAnchor)anchor;
-        m_textMesh.fontStyle = style;
-        m_textMesh.alignment = textAlign;
+        m_textMesh.anchor = (TextAnchor)center;
+        m_textMesh.fontStyle = type;
+        m_textMesh.alignment = align;
         m_textMesh.richText = richText;
         m_go.transform.position = pos;
         return this;

@@ -24,7 +24,7 @@ public class CSound
 		var oneShotSound = Object.FindObjectsOfType<AudioSource>();
 
 		for (int i = 0; i < oneShotSound.Length; i++)
-			if (oneShotSound[i].name == "One shot audio")
+			if (oneShotSound[i].name == "TempAudio")
 				Object.Destroy(oneShotSound[i].gameObject);
 	}
 
@@ -46,7 +46,7 @@ public class CSound
 		var oneShotSound = Object.FindObjectsOfType<AudioSource>();
 
 		for (int i = 0; i < oneShotSound.Length; i++)
-			if (oneShotSound[i].name == "One shot audio")
+			if (oneShotSound[i].name == "TempAudio")
 				for (int s = 0; s < m_clips.Count; s++)
 					if (m_clips[s].AudioClip == oneShotSound[i].clip)
 						Object.Destroy(oneShotSound[i].gameObject);
@@ -56,7 +56,7 @@ public class CSound
 	/// Must be called every frame to keep the loop going. The volume eases toward the target;
 	/// Update fades it out once calls stop for 0.2 s.
 	/// </summary>
-	public void			PlayLoop(Vector2 pos, float volume)
+	public void			PlayLoop(Vector2 pos, float volume = 1)
 	{
 	    if (volume > 0 && SSingleton<SDataOptions>.Inst.Sound)
 	    {
@@ -92,8 +92,7 @@ public class CSound
 	}
 
     /// <summary>
-    /// Spawns a new GameObject each play and registers the source with SAudio. Its name is
-    /// "TempAudio", so the "One shot audio" name checks do not match it.
+    /// Spawns a new GameObject each play and registers the source with SAudio.
     /// </summary>
     private void PlayClipAtPoint(AudioClip clip, Vector3 pos, float vol)
     {

@@ -5,7 +5,8 @@ using UnityEngine;
 /// </summary>
 public enum EAnchor
 {
-    UpperLeft, UpperCenter, UpperRight, MiddleLeft, Center, MiddleRight, LowerLeft, LowerCenter, LowerRight
+    UpperLeft, UpperCenter, UpperRight, MiddleLeft, Center, MiddleRight, LowerLeft, LowerCenter, LowerRight,
+    CenterLeft = MiddleLeft
 
 
 }

@@ -18,7 +18,8 @@ public class GColors
 															   new Color32 (170, 170, 170, 255),
 															   new Color32 (1, 83, 103, 255),
 															   new Color32 (96, 185, 206, 255),
-															   new Color32 (155, 222, 237, 255)};
+															   new Color32 (155, 222, 237, 255),
+															   new Color32 (205, 238, 246, 255)};
 	/// <summary>
 	/// Each value is a position in m_colors. The order must match that array, and adding a member
 	/// without adding a colour makes Get throw IndexOutOfRangeException.
@@ -33,6 +34,8 @@ public class GColors
 		BlueDark,
 		Blue,
 		BlueLight,
+		BluePale,
+		Grey = Gray170,
 	}
 	static public Color Get (Enum e)
 	{

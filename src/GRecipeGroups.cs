@@ -122,6 +122,8 @@ public class GRecipeGroups
 
     public static List<CRecipesGroup> RecipesGroups { get; internal set; }
 
+    static GRecipeGroups() {}	// runs the field initialisers when Init is called
+
     public static void Init()
     {
         

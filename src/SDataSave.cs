@@ -20,7 +20,7 @@ public class SDataSave : SSingleton<SDataSave>
 	internal string LoadingError { get; private set; }
 
 	/// <summary>
-	/// Restores GVars fields from dicoVarsDefaultValues; with an empty dictionary nothing is reset.
+	/// Restores GVars fields to the defaults OnInit recorded, all but the chosen m_difficulty.
 	/// </summary>
 	internal void Clear()
 	{
@@ -287,7 +287,7 @@ public class SDataSave : SSingleton<SDataSave>
 		yield return null;
 	}
 
-	protected override void OnInit() { }
+	protected override void OnInit() { foreach (FieldInfo f in typeof(GVars).GetFields()) if (f.Name != "m_difficulty") dicoVarsDefaultValues[f.Name] = f.GetValue(null); }
 
 	/// <summary>
 	/// Resolves each type named in the var data and throws SerializationException when it is

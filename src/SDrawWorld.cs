@@ -25,9 +25,7 @@ public class SDrawWorld : SSingleton<SDrawWorld> {
 				1,
 				SResources.m_spCrashedShip.Sprite,
 				Color.white,
-				0,
-				flipX: true,
-				flipY: false);
+				0);
 			SParticles.terrain_CrashedShip.EmitAuto(GVars.m_shipPos, 0);
 		}
 
@@ -71,7 +69,7 @@ public class SDrawWorld : SSingleton<SDrawWorld> {
 				s,
 				col,
 				Mathf.Atan2(vect.y, vect.x) * Mathf.Rad2Deg - 90,
-				flipY: lightningStrikes[i].m_endPos.x * 1000 % 2 == 0);
+				inverseX: lightningStrikes[i].m_endPos.x * 1000 % 2 == 0);
 		}
 
 		DrawCellsTiles(boundsMin, boundsMax, false);
@@ -304,9 +302,7 @@ public class SDrawWorld : SSingleton<SDrawWorld> {
 				1,
 				SResources.GetSprite("particles/particles", "shield").Sprite,
 				new Color(1, 1, 1, shieldItem.m_shieldValue / shieldItem.m_customValue),
-				0,
-				flipX: true,
-				flipY: false);
+				0);
 
 			float	impactTime = G.m_simuTime - shieldItem.m_shieldLastHitTime;
 			if (impactTime < 0.5f) {
@@ -315,9 +311,7 @@ public class SDrawWorld : SSingleton<SDrawWorld> {
 					1,
 					SResources.GetSprite("particles/particles", "shield_impact").Sprite,
 					new Color(1, 1, 1, 1 - 2 * impactTime),
-					shieldItem.m_shieldLastHitAngle,
-					flipX: true,
-					flipY: false);
+					shieldItem.m_shieldLastHitAngle);
 			}
 		}
 	}
@@ -653,10 +647,10 @@ public class SDrawWorld : SSingleton<SDrawWorld> {
 						float		alpha = 0.8f * Mathf.Min(SWorld.GetCellLocal(i, j + 1).m_waterSlowed, 0.15f) / 0.15f;
 						Sprite		sp = s2_1.m_spTopAlt != null && SMisc.GetRandomBool(i, j) ? s2_1.m_spTopAlt : s2_1.SpTop;
 
-						CMesh<CMeshQuadLit>.Get("World").Draw(orderGrass, new Vector3(i+0.5f, j+0.5f), 1, sp, 1, skipTopGrass: true);
+						CMesh<CMeshQuadLit>.Get("World").Draw(orderGrass, new Vector3(i+0.5f, j+0.5f), 1, sp, 1);
 						if (grid[i, j + 1].IsWaterS() && hasGrass) {
 							Sprite		sp2 = (sp == s2_1.m_spTopAlt) ? s2_1_wet.m_spTopAlt : s2_1_wet.SpTop;
-							CMesh<CMeshQuadLit>.Get("World").Draw(orderGrass + 1, new Vector3(i+0.5f, j+0.5f), 1, sp2, alpha, skipTopGrass: true);
+							CMesh<CMeshQuadLit>.Get("World").Draw(orderGrass + 1, new Vector3(i+0.5f, j+0.5f), 1, sp2, alpha);
 						}
 
 						// Right
@@ -788,8 +782,7 @@ public class SDrawWorld : SSingleton<SDrawWorld> {
 					SResources.m_spElectricityLed.Sprite,
 					Color.white,
 					0,
-					flipX: false,
-					flipY: false);
+					isLighted: false);
 			}
 		}
 		return offset;
@@ -814,9 +807,7 @@ public class SDrawWorld : SSingleton<SDrawWorld> {
 				1,
 				bullet.m_desc.m_sprite.Sprite,
 				new Color(1, 1, 1, fade),
-				bullet.m_angle * Mathf.Rad2Deg,
-				flipX: true,
-				flipY: false);
+				bullet.m_angle * Mathf.Rad2Deg);
 			if (bullet.GetTrail() != null) {
 				// Every trail takes its own sorting step, so trails keep the same order as their
 				// bullets.
@@ -1107,9 +1098,7 @@ public class SDrawWorld : SSingleton<SDrawWorld> {
 				new Vector2(0.5f, 0.7f),
 				SSingletonMono<SMain>.Inst.m_spriteWhite,
 				new Color(1f, 1f, 1f, 0.5f),
-				0,
-				flipX: true,
-				flipY: false);
+				0);
 
 			CMesh<CMeshText>.Get("Electricty").Draw(
 				SResources.GetCachedText(sign < 15 ? "+{1}" : "+{1}!", sign, 0),
@@ -1153,9 +1142,7 @@ public class SDrawWorld : SSingleton<SDrawWorld> {
 				new Vector2(0.7f, 0.35f),
 				SSingletonMono<SMain>.Inst.m_spriteWhite,
 				new Color(1f, 1f, 1f, 0.5f),
-				0,
-				flipX: true,
-				flipY: false);
+				0);
 			if (descPlugin.m_electricValue > 0) {
 				CMesh<CMeshText>.Get("Electricty").Draw(
 					SResources.GetCachedText("+{1}/{2}", value, descPlugin.m_electricValue),

@@ -122,6 +122,12 @@ public class SLoc : SSingleton<SLoc> // LOC is also a prefix for Lines Of Code b
 	// arg1, arg2 = dynamic arguments, for english necessarily; E.G. 'Player has {1} lifes' with arg1=1
 	// forceRegenDynamic: for languages which require many string modifiers; Not very nice but couldn't find something else
 	//================================================================================
+	public static string GetText(string id, bool bColorize, string strColorPrefix, string strColorSuffix)
+	{	// Colorizes the key shortcuts, which are written between brackets
+		string text = GetText(id, true);
+		return bColorize ? text.Replace("[", strColorPrefix + "[").Replace("]", "]" + strColorSuffix) : text;
+	}
+
 	public static string GetText(string id, bool forceRegenDynamic = false, object arg1 = null, object arg2 = null, object arg3 = null, object arg4 = null)
 	{
 		Sentence sentence = null;

@@ -223,34 +223,34 @@ public class SScreenDebug : SSingletonScreen<SScreenDebug>
 		if (Input.GetKey(KeyCode.F5))
 		{
 			SWorld.Grid[mouseGridPos.x,mouseGridPos.y].SetBgSurface(null);
-			// The force list uses the flat index y*width+x. The cell's entry is dropped before its
+			// The force list uses the flat index x*height+y. The cell's entry is dropped before its
 			// content is replaced.
-			SWorld.CellsWithForce.RemoveFirst(mouseGridPos.y*G.m_gs.x+mouseGridPos.x);
+			SWorld.CellsWithForce.RemoveFirst(mouseGridPos.x*G.m_gs.y+mouseGridPos.y);
 			SSingleton<SWorld>.Inst.SetContent(mouseGridPos,null);
 		}
 		if (Input.GetKey(KeyCode.F6))
 		{
 			SWorld.Grid[mouseGridPos.x,mouseGridPos.y].SetBgSurface(GSurfaces.bgDirt);
-			SWorld.CellsWithForce.RemoveFirst(mouseGridPos.y*G.m_gs.x+mouseGridPos.x);
+			SWorld.CellsWithForce.RemoveFirst(mouseGridPos.x*G.m_gs.y+mouseGridPos.y);
 			SSingleton<SWorld>.Inst.SetContent(mouseGridPos,GItems.dirt);
 			SWorld.Grid[mouseGridPos.x,mouseGridPos.y].SetGrass(true);
 		}
 		if (Input.GetKey(KeyCode.F7))
 		{
 			SWorld.Grid[mouseGridPos.x,mouseGridPos.y].SetBgSurface(GSurfaces.bgRock);
-			SWorld.CellsWithForce.RemoveFirst(mouseGridPos.y*G.m_gs.x+mouseGridPos.x);
+			SWorld.CellsWithForce.RemoveFirst(mouseGridPos.x*G.m_gs.y+mouseGridPos.y);
 			SSingleton<SWorld>.Inst.SetContent(mouseGridPos,GItems.rock);
 		}
 		if (Input.GetKey(KeyCode.F8))
 		{
 			SWorld.Grid[mouseGridPos.x,mouseGridPos.y].SetBgSurface(GSurfaces.bgGranit);
-			SWorld.CellsWithForce.RemoveFirst(mouseGridPos.y*G.m_gs.x+mouseGridPos.x);
+			SWorld.CellsWithForce.RemoveFirst(mouseGridPos.x*G.m_gs.y+mouseGridPos.y);
 			SSingleton<SWorld>.Inst.SetContent(mouseGridPos,GItems.lightonium);
 		}
 		if (Input.GetKey(KeyCode.Keypad7))
 		{
 			SWorld.Grid[mouseGridPos.x,mouseGridPos.y].SetBgSurface(GSurfaces.bgRock);
-			SWorld.CellsWithForce.RemoveFirst(mouseGridPos.y*G.m_gs.x+mouseGridPos.x);
+			SWorld.CellsWithForce.RemoveFirst(mouseGridPos.x*G.m_gs.y+mouseGridPos.y);
 			SSingleton<SWorld>.Inst.SetContent(mouseGridPos,GItems.iron);
 		}
 		if (Input.GetKeyDown(KeyCode.KeypadDivide))
