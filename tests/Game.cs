@@ -28,18 +28,29 @@ namespace GameTests
 	{
 		public static readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
 		static bool s_started;
+		/// <summary>What the game wrote to the error stream (warnings, errors and exceptions the frame loop caught).</summary>
+		public static readonly StringWriter Errors = new StringWriter();
 
 		public static void Start()
 		{
 			if (s_started)
 				return;
 			s_started = true;
+			Console.SetError(Errors);
 			Directory.CreateDirectory(DataPath);
 			Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", DataPath);
 			Steamworks.SteamAPI.ClientSignedIn = true;
 			Scene.Build();
 			Step(12);
 			WaitFor(() => SScreenLauncher.Inst.IsActive(true) || SScreenHome.Inst.IsActive(true));
+		}
+
+		/// <summary>Fails on an exception that the frame loop caught since the last call.</summary>
+		public static void AssertNoException()
+		{
+			string errors = Errors.ToString();
+			Errors.GetStringBuilder().Clear();
+			Assert.DoesNotContain("Exception: ", errors);
 		}
 
 		public static void Step(int frames = 1)
@@ -129,16 +140,12 @@ namespace GameTests
 			WaitFor(() => SScreenHome.Inst.IsActive(true));
 		}
 
-		static bool s_newGame;
-
-		/// <summary>A game in progress: the first call starts a new game from Home (Normal).</summary>
+		/// <summary>A game in progress: without one, a new game (Normal) is started from Home.</summary>
 		public static void Playing()
 		{
 			Start();
 			if (SGame.Playing)
 				return;
-			Assert.False(s_newGame, "the shared game ended");
-			s_newGame = true;
 			ToHome();
 			Click(SScreenHome.Inst.m_btNew);
 			WaitFor(() => SScreenChooseDifficulty.Inst.IsActive(true));

@@ -12,6 +12,8 @@ namespace GameTests
 			Game.Playing();
 			Assert.True(SGame.Playing);
 			Assert.NotNull(G.m_player);
+			Game.StepFor(2);
+			Game.AssertNoException();
 		}
 	}
 }
