@@ -136,7 +136,10 @@ namespace GameTests
 			if (SScreenLauncher.Inst.IsActive(false))
 				Click(SScreenLauncher.Inst.m_btPlay);
 			if (SGame.Playing)
+			{
 				SSingleton<SGame>.Inst.QuitGame();
+				SScreenHome.Inst.Activate();
+			}
 			WaitFor(() => SScreenHome.Inst.IsActive(true));
 		}
 
