@@ -1,4 +1,5 @@
-// Lighting of a square: sunlight falls down the sky cells, emitters shine, and light spreads to
+// Lighting of a square: a dry sky cell (open, no background or backwall) sees the sky behind it and
+// takes the sun, which also goes down through open water; emitters shine, and light spreads to
 // neighbours with a loss per cell. Two sweeps per call; repeated calls settle.
 #include "Sim.h"
 #include <algorithm>
@@ -36,13 +37,15 @@ extern "C" int32_t DllProcessLightingSquare(CCell* g, const ItemData* it, Vector
 	const int sh = y1 - y0 + 1;
 	std::vector<uint8_t> src((size_t)(x1 - x0 + 1) * sh);
 	const float sun = 255 * std::min(1.f, std::max(0.f, sunlight));
+	auto arrive = [&](const CCell& c, float v) { return IsSky(c, it) && c.water <= 0.01f ? sun : v; };
 	for (int x = x0; x <= x1; x++) {
 		float v = sun;
-		for (int y = H - 1; y > y1 && v > 0; y--) v = PassSun(g[Idx(x, y)], it, v);
+		for (int y = H - 1; y > y1; y--) v = PassSun(g[Idx(x, y)], it, arrive(g[Idx(x, y)], v));
 		for (int y = y1; y >= y0; y--) {
 			const CCell& c = g[Idx(x, y)];
+			v = arrive(c, v);
 			src[(size_t)(x - x0) * sh + (y - y0)] = (uint8_t)std::max((int)v, Emit(c, it));
-			if (v > 0) v = PassSun(c, it, v);
+			v = PassSun(c, it, v);
 		}
 	}
 	auto update = [&](int x, int y) {
