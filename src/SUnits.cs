@@ -155,8 +155,16 @@ public class SUnits : SSingleton<SUnits>
 				return d;
 		}
 		if (SWorld.Grid[cell.x, cell.y].GetContent() is CItem_Defense)
-			return SpawnUnit(GUnits.defense, new Vector2(cell.x + 0.5f, cell.y)) as CUnitDefense;
+			return SpawnDefense(cell);
 		return null;
+	}
+
+	// The item is bound at once: the unit is drawn before its first update
+	CUnitDefense SpawnDefense(int2 cell)
+	{
+		CUnitDefense d = (CUnitDefense)SpawnUnit(GUnits.defense, new Vector2(cell.x + 0.5f, cell.y));
+		d.m_item = SWorld.Grid[cell.x, cell.y].GetContent() as CItem_Defense;
+		return d;
 	}
 
 	/// <summary>
@@ -254,7 +262,7 @@ public class SUnits : SSingleton<SUnits>
 					int2 c = new int2(x, y);
 					if (SWorld.Grid[x, y].GetContent() is CItem_Defense && !cells.Contains(c) &&
 						((Vector2)c + new Vector2(0.5f, 0) - playerPos).magnitude <= G.m_distDefensesSpawn)
-						SpawnUnit(GUnits.defense, new Vector2(x + 0.5f, y));
+						SpawnDefense(c);
 				}
 		}
 	}
