@@ -100,8 +100,9 @@ public static class Scene
 		inventory.m_spItemCooldown = Blank("itemCooldown", 128, 128);
 
 		//---------------------------------------------------
+		// The rain rate counts drops from 1000 and is full at 2000, so the system holds more.
 		GameObject rain = new GameObject("Rain");
-		rain.AddComponent<ParticleSystem>();
+		rain.AddComponent<ParticleSystem>().maxParticles = 4000;
 		for (int i = 0; i < ParticleGroups.Length; i++)
 		{
 			GameObject go = new GameObject(ParticleGroups[i]);

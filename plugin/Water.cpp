@@ -260,13 +260,14 @@ extern "C" int32_t DllProcessWaterMT(CCell* g, const ItemData* it, double simuTi
 	for (int iter = 0; iter < nbIter; iter++) {
 		c.salt = ++s.tick * 16;
 		// Rain: drops at the cloud height, over the cloud (or the whole width when isRaining is 2).
+		// Under the cloud it falls dense enough for the drawn drops to raise the rain rate.
 		if (isRaining && yRain >= 1 && yRain <= H - 2) {
 			int x0 = 1, x1 = W - 2;
 			if (isRaining == 1) {
 				x0 = std::max(x0, (int)std::ceil(cloudCenter - cloudRadius));
 				x1 = std::min(x1, (int)std::floor(cloudCenter + cloudRadius));
 			}
-			float amount = 0.036f * c.dt, chance = amount / 0.003f;
+			float amount = (isRaining == 1 ? 0.3f : 0.036f) * c.dt, chance = amount / 0.003f;
 			for (int x = x0; x <= x1; x++) {
 				CCell& cell = g[Idx(x, yRain)];
 				if (Blocked(cell, it) || (cell.flags & Flag_IsLava)) continue;
