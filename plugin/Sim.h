@@ -26,8 +26,8 @@ struct Vector2 { float x, y; };
 enum {
 	Flag_IsLava = 1 << 0, Flag_IsBurning = 1 << 1, Flag_WaterFall = 1 << 2,
 	Flag_StreamLFast = 1 << 3, Flag_StreamRFast = 1 << 4,
-	Flag_HasWireRight = 1 << 5, Flag_HasWireTop = 1 << 6, Flag_IsXReversed = 1 << 7,
-	Flag_HasGrass = 1 << 8, Flag_GrassFrozen = 1 << 9, Flag_DeadPlant = 1 << 10, Flag_CustomData0 = 1 << 11,
+	Flag_HasWireRight = 1 << 5, Flag_HasWireTop = 1 << 6,
+	Flag_HasGrass = 1 << 8, Flag_DeadPlant = 1 << 10, Flag_CustomData0 = 1 << 11,
 };
 
 struct Sim {

@@ -101,7 +101,7 @@ public class CUnit
 	{
 		int2 c = PosCell;
 		int n = 0;
-		while (n < 20 && !IsSolid(c.x, c.y - 1 - n))
+		while (n < 20 && !SMiscCols.IsSolid(c.x, c.y - 1 - n))
 			n++;
 		return n;
 	}
@@ -179,13 +179,6 @@ public class CUnit
 	// Physics
 	//============================================================
 
-	static bool IsSolid(int x, int y)
-	{
-		if (x < 0 || y < 0 || x >= G.m_gs.x || y >= G.m_gs.y)
-			return true;
-		return !SWorld.Grid[x, y].IsPassable();
-	}
-
 	static bool IsPlatform(int x, int y)
 	{
 		return x >= 0 && y >= 0 && x < G.m_gs.x && y < G.m_gs.y && SWorld.Grid[x, y].IsContentPlatform();
@@ -194,7 +187,7 @@ public class CUnit
 	bool IsOnWallSurface()
 	{
 		int2 c = new int2(PosCenter);
-		return SWorld.Grid[c.x, c.y].HasBgSurfaceOrBackwall() || IsSolid(c.x - 1, c.y) || IsSolid(c.x + 1, c.y) || IsSolid(c.x, c.y - 1) || IsSolid(c.x, c.y + 1);
+		return SWorld.Grid[c.x, c.y].HasBgSurfaceOrBackwall() || SMiscCols.IsSolid(c.x - 1, c.y) || SMiscCols.IsSolid(c.x + 1, c.y) || SMiscCols.IsSolid(c.x, c.y - 1) || SMiscCols.IsSolid(c.x, c.y + 1);
 	}
 
 	void UpdateWater()
@@ -204,16 +197,16 @@ public class CUnit
 		float wet = 0;
 		for (int j = (int)m_pos.y; j <= (int)(m_pos.y + h - 0.001f); j++)
 		{
-			if (IsSolid(x, j))
+			if (SMiscCols.IsSolid(x, j))
 				continue;
 			float top = j + Mathf.Min(1, SWorld.Grid[x, j].m_water);
 			wet += Mathf.Max(0, Mathf.Min(top, m_pos.y + h) - Mathf.Max(j, m_pos.y));
 		}
 		m_waterRatio = wet / h;
 		float yHead = m_pos.y + 0.9f * h;
-		m_isUnderWater = !IsSolid(x, (int)yHead) && SWorld.Grid[x, (int)yHead].m_water > yHead % 1;
+		m_isUnderWater = !SMiscCols.IsSolid(x, (int)yHead) && SWorld.Grid[x, (int)yHead].m_water > yHead % 1;
 		m_isInWater = m_waterRatio > 0.3f || m_isUnderWater;
-		m_isFootInWater = !IsSolid(x, (int)m_pos.y) && SWorld.Grid[x, (int)m_pos.y].m_water > 0.2f;
+		m_isFootInWater = !SMiscCols.IsSolid(x, (int)m_pos.y) && SWorld.Grid[x, (int)m_pos.y].m_water > 0.2f;
 	}
 
 	void UpdateMove(float dt)
@@ -250,7 +243,7 @@ public class CUnit
 			int y = (int)(m_pos.y - 0.02f);
 			float hw = 0.5f * m_uDesc.m_size.x - 0.001f;
 			for (int x = (int)(m_pos.x - hw); x <= (int)(m_pos.x + hw); x++)
-				if (IsSolid(x, y) || (IsPlatform(x, y) && m_pos.y - (y + 1) < 0.02f))
+				if (SMiscCols.IsSolid(x, y) || (IsPlatform(x, y) && m_pos.y - (y + 1) < 0.02f))
 					m_onGround = true;
 		}
 	}
@@ -268,7 +261,7 @@ public class CUnit
 			return;
 		for (int y = (int)(m_pos.y + 0.001f); y <= (int)(m_pos.y + m_uDesc.m_size.y - 0.001f); y++)
 		{
-			if (IsSolid(cNew, y))
+			if (SMiscCols.IsSolid(cNew, y))
 			{
 				m_pos.x = move > 0 ? cNew - hw - 0.001f : cNew + 1 + hw + 0.001f;
 				m_speed.x = 0;
@@ -292,7 +285,7 @@ public class CUnit
 		float hw = 0.5f * m_uDesc.m_size.x - 0.001f;
 		for (int x = (int)(m_pos.x - hw); x <= (int)(m_pos.x + hw); x++)
 		{
-			if (IsSolid(x, cNew) || (move < 0 && IsPlatform(x, cNew)))
+			if (SMiscCols.IsSolid(x, cNew) || (move < 0 && IsPlatform(x, cNew)))
 			{
 				m_pos.y = move > 0 ? cNew - h - 0.001f : cNew + 1;
 				m_speed.y = 0;
@@ -328,7 +321,7 @@ public class CUnit
 				int x = (int)m_pos.x;
 				for (int y = (int)m_pos.y; y <= (int)(m_pos.y + m_uDesc.m_size.y - 0.001f); y++)
 				{
-					if (IsSolid(x, y))
+					if (SMiscCols.IsSolid(x, y))
 						continue;
 					CCell c = SWorld.Grid[x, y];
 					if (c.IsLava() && c.m_water > 0.1f)

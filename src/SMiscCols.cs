@@ -63,11 +63,17 @@ public static class SMiscCols
 
 	//================================================================================
 	//================================================================================
-	private static bool IsBlocking(int x, int y, bool platformsBlock)
+	// Outside the grid is solid
+	public static bool IsSolid(int x, int y)
 	{
 		if (x < 0 || y < 0 || x >= G.m_gs.x || y >= G.m_gs.y)
 			return true;
-		return !SWorld.Grid[x, y].IsPassable() || (platformsBlock && SWorld.Grid[x, y].IsContentBlockOrPlat());
+		return !SWorld.Grid[x, y].IsPassable();
+	}
+
+	private static bool IsBlocking(int x, int y, bool platformsBlock)
+	{
+		return IsSolid(x, y) || (platformsBlock && SWorld.Grid[x, y].IsContentPlatform());
 	}
 
 	// Narrows [tEnter, tExit] to the part of the move inside [min, max] on one axis

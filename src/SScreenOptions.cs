@@ -23,11 +23,6 @@ public class SScreenOptions : SSingletonScreen<SScreenOptions>
 	public CGuiDropDownList m_btResolution = new CGuiDropDownList { m_x = 220, m_y = -40, m_width = 500 };
 	public CGuiDropDownList m_btLanguage = new CGuiDropDownList { m_x = 220, m_y = 260, m_width = 500 };
 
-	protected override void OnInit()
-	{
-		m_isModal = true;
-	}
-
 	protected override void OnActivate()
 	{
 		// Display names are the odd entries of the code / name pairs

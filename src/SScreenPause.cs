@@ -12,11 +12,6 @@ public class SScreenPause : SSingletonScreen<SScreenPause>
 	public CGuiButton m_btHelp = new CGuiButton { m_y = -130, m_textId = "PAUSE_HELP" };
 	public CGuiButton m_btQuit = new CGuiButton { m_y = -230, m_textId = "PAUSE_QUIT" };
 
-	protected override void OnInit()
-	{
-		m_isModal = true;
-	}
-
 	protected override void OnActivate()
 	{
 		G.m_isPaused = true;

@@ -36,11 +36,6 @@ public class SScreenPopup : SSingletonScreen<SScreenPopup>
 		Activate();
 	}
 
-	protected override void OnInit()
-	{
-		m_isModal = true;
-	}
-
 	protected override void OnActivate()
 	{
 		if (m_textId != null)

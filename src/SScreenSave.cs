@@ -49,8 +49,6 @@ public class SScreenSave : SSingletonScreen<SScreenSave>
 
 	protected override void OnInit()
 	{
-		m_isModal = true;
-
 		m_lines = new CGuiSaveLine[LinesNb];
 		for (int i = 0; i < LinesNb; i++)
 		{

@@ -63,12 +63,9 @@ public class SWorld : SSingleton<SWorld>
 		G.m_gs = G.m_gsDefault;
 	}
 
+	// GenerateEmptyWorld, which follows, resets the grid and the force list
 	public void OnStartGameFirstStep()
 	{
-		G.m_gs = G.m_gsDefault;
-		CellsWithForce.Clear();
-		if (m_inForceList != null)
-			Array.Clear(m_inForceList, 0, m_inForceList.Length);
 	}
 
 	public void GenerateEmptyWorld()
@@ -145,8 +142,6 @@ public class SWorld : SSingleton<SWorld>
 		float bestRatio = 1f;
 		for (int n = 0; n < CellsWithForce.Count; n++)
 		{
-			if (cells[n] < 0 || cells[n] >= m_inForceList.Length)
-				continue;
 			int x = cells[n] / G.m_gs.y, y = cells[n] % G.m_gs.y;
 			CItem_Wall wall = Grid[x, y].GetContent() as CItem_Wall;
 			if (wall == null || wall.m_forceResist <= 0)
@@ -270,7 +265,7 @@ public class SWorld : SSingleton<SWorld>
 	//================================================================================
 	public bool DoDamageToCell(int2 p, ushort damage, int mode = 1, bool noDrop = false)
 	{
-		if (Grid == null || !GridRect.Contains(new Vector2(p.x, p.y)) || Grid[p.x, p.y].GetContent() == null)
+		if (GetCellContent(p) == null)
 			return false;
 		if (Grid[p.x, p.y].m_contentHP > damage)
 		{
@@ -313,23 +308,18 @@ public class SWorld : SSingleton<SWorld>
 		int gx = G.m_gs.x, gy = G.m_gs.y;
 		if (cornerCells)
 		{
-			int x = Clamp((int)Math.Floor(pos.x), 0, gx - 2), y = Clamp((int)Math.Floor(pos.y), 0, gy - 2);
+			int x = Mathf.Clamp((int)Math.Floor(pos.x), 0, gx - 2), y = Mathf.Clamp((int)Math.Floor(pos.y), 0, gy - 2);
 			int sum = Grid[x, y].m_light + Grid[x + 1, y].m_light + Grid[x, y + 1].m_light + Grid[x + 1, y + 1].m_light;
 			return sum / (4 * 255f);
 		}
 		float fx = pos.x - 0.5f, fy = pos.y - 0.5f;
 		float flx = (float)Math.Floor(fx), fly = (float)Math.Floor(fy);
 		float tx = Mathf.Clamp01(fx - flx), ty = Mathf.Clamp01(fy - fly);
-		int x0 = Clamp((int)flx, 0, gx - 1), x1 = Clamp((int)flx + 1, 0, gx - 1);
-		int y0 = Clamp((int)fly, 0, gy - 1), y1 = Clamp((int)fly + 1, 0, gy - 1);
+		int x0 = Mathf.Clamp((int)flx, 0, gx - 1), x1 = Mathf.Clamp((int)flx + 1, 0, gx - 1);
+		int y0 = Mathf.Clamp((int)fly, 0, gy - 1), y1 = Mathf.Clamp((int)fly + 1, 0, gy - 1);
 		float a = Grid[x0, y0].m_light + (Grid[x1, y0].m_light - Grid[x0, y0].m_light) * tx;
 		float b = Grid[x0, y1].m_light + (Grid[x1, y1].m_light - Grid[x0, y1].m_light) * tx;
 		return (a + (b - a) * ty) / 255f;
-	}
-
-	static int Clamp(int v, int min, int max)
-	{
-		return v < min ? min : (v > max ? max : v);
 	}
 
 	public float GetForceMaxInCell(int x, int y)

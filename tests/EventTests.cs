@@ -18,11 +18,7 @@ namespace GameTests
 			Game.Start();
 			if (SGame.Playing && !G.m_player.IsAlive())
 				Game.ToHome();
-			Game.Playing();
-			Game.Step(2);
-			if (SGame.Cinematic)
-				Game.Press(KeyCode.Escape);
-			Game.WaitFor(() => !SGame.Cinematic);
+			Game.PastIntro();
 		}
 
 		static CStack InBar(CItem item, int nb, int slot)
@@ -36,12 +32,7 @@ namespace GameTests
 		static void Use(int slot)
 		{
 			Game.Press(slot == 9 ? KeyCode.Alpha0 : KeyCode.Alpha1 + slot);
-			Game.MouseAtWorld(G.m_player.PosCenter + new Vector2(-4, 4));
-			Game.Step(2);
-			Input.SetMouseButton(0, true);
-			Game.Step();
-			Input.SetMouseButton(0, false);
-			Game.Step();
+			Game.Hold(0, 1, G.m_player.PosCenter + new Vector2(-4, 4));
 		}
 
 		/// <summary>Whether the last frame drew a mesh of that list matching the condition.</summary>
@@ -60,7 +51,7 @@ namespace GameTests
 			return Text(screen.GetName(), t => texts.Contains(string.Concat(t.Where(ch => !char.IsWhiteSpace(ch)))));
 		}
 
-		static string Music => GameObject.Find("Music")?.GetComponent<AudioSource>().clip?.name;
+		static string Music => Game.Music.clip?.name;
 
 		/// <summary>A stat as the Steam stand-in stored it, read back as the game reads it.</summary>
 		static float Stored(string name)
@@ -88,27 +79,17 @@ namespace GameTests
 		static void Skip(double seconds) => GVars.m_simuTimeD += seconds;
 
 		/// <summary>The player's inventory, bar, hp and place, put back by Dispose.</summary>
-		sealed class Saved : IDisposable
+		sealed class Saved : KeptInventory
 		{
-			readonly CStack[] m_bar = (CStack[])G.m_itemsBarStacks.Clone();
-			readonly (CStack s, int nb)[] m_inventory = G.m_inventoryItems.Select(s => (s, s.m_nb)).ToArray();
-			readonly CStack m_selected = G.m_itemSelected;
 			readonly float m_hp = G.m_player.GetHp();
 			public readonly Vector2 m_pos = G.m_player.Pos;
 
-			public void Dispose()
+			public override void Dispose()
 			{
 				foreach (CStack s in G.m_inventoryItems)
 					if (s.m_item is CItem_Device d)
 						d.m_activeStartTime = d.m_lastUseTime = float.MinValue;
-				G.m_inventoryItems.Clear();
-				foreach ((CStack s, int nb) in m_inventory)
-				{
-					s.m_nb = nb;
-					G.m_inventoryItems.Add(s);
-				}
-				Array.Copy(m_bar, G.m_itemsBarStacks, m_bar.Length);
-				G.m_itemSelected = m_selected;
+				base.Dispose();
 				if (G.m_player.IsAlive())
 				{
 					G.m_player.m_hp = m_hp;
@@ -157,13 +138,12 @@ namespace GameTests
 		}
 
 		[Fact]
-		public void JetpackArmorAndShieldActWhileInTheBar()
+		public void ArmorAndShieldActWhileInTheBar()
 		{
 			Ready();
 			CUnitPlayer p = G.m_player;
 			using Saved saved = new Saved();
 			float armor = p.GetArmor();
-			Vector2 pos = p.Pos;
 
 			InBar(GItems.armorMk2, 1, 0);
 			Assert.Equal(armor + 4, p.GetArmor());
@@ -179,14 +159,6 @@ namespace GameTests
 			Assert.Equal(before, p.GetHp(), 0);
 			Assert.True(GItems.defenseShield.m_shieldLastHitTime > t0);
 			G.m_units.Remove(monster);
-
-			InBar(GItems.jetpack, 1, 1);
-			Input.SetKey(KeyCode.W, true);
-			Game.Step(30);
-			Input.SetKey(KeyCode.W, false);
-			Assert.True(p.IsJetpackOn() && p.Pos.y > pos.y + 2, "jetpack " + p.Pos);
-			Assert.True(p.GetJetpackEnergy() < 1);
-
 			Game.AssertNoException();
 		}
 
@@ -261,20 +233,21 @@ namespace GameTests
 			Game.Step();
 			Assert.Equal(G.m_sunLightNight, G.m_sunLight, 3);
 			Game.WaitFor(() => Music == "Combat" && G.m_units.Any(u => u is CUnitMonster m && m.m_isNightSpawn));
-			G.m_units.RemoveAll(u => u is CUnitMonster && !(u is CUnitBoss));
+			Arena.ClearMonsters();
 			GVars.m_difficulty = (int)GPlayerParam.Difficulty.Peaceful;
 			Game.WaitFor(() => Music == "Normal");
 			Assert.DoesNotContain(G.m_units, u => u is CUnitMonster m && m.m_isNightSpawn);
 
 			// Dawn: one more night survived, and the game saves.
+			File.Delete(Game.SavePath("Auto-save"));
 			GVars.m_difficulty = difficulty;
 			GVars.m_clock = SGame.NightDuration / 2 - 0.3f / SGame.DayDuration;
 			Game.WaitFor(() => !SGame.IsNight());
 			Assert.Equal(nights + 1, GVars.m_nbNightsSurvived);
 			Assert.True(Shows(SScreenMessages.Inst, "MESSAGE_SAVING"));
-			Game.WaitFor(() => File.Exists(Path.Combine(Game.DataPath, "Auto-save.save")));
+			Game.WaitFor(() => File.Exists(Game.SavePath("Auto-save")));
 
-			G.m_units.RemoveAll(u => u is CUnitMonster && !(u is CUnitBoss));
+			Arena.ClearMonsters();
 			GVars.m_clock = clock;
 			GVars.m_nbNightsSurvived = nights;
 			Game.AssertNoException();
@@ -327,7 +300,7 @@ namespace GameTests
 			p.Pos = new Vector2(820.5f, 149);
 			Skip(4.8);
 			Game.WaitFor(() => GVars.m_eruptionTime > 0);
-			float start = GVars.m_eruptionStartPressure, shake = (float)typeof(SGame).GetField("camShakeTime", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(SGame.Inst);
+			float start = GVars.m_eruptionStartPressure, shake = Game.Field<float>(SGame.Inst, "camShakeTime");
 			Assert.Equal(35f, start, 1);
 			Assert.True(shake > Time.time - 0.1f, "shake");
 			Skip(60);

@@ -15,30 +15,19 @@ namespace GameTests
 	{
 		static SItems Items => SSingleton<SItems>.Inst;
 
-		readonly List<(CStack stack, int nb)> m_inventory;
-		readonly CStack[] m_bar;
-		readonly CStack m_selected;
+		readonly KeptInventory m_inventory;
 		readonly int m_nbPickups;
 
 		public ItemTests()
 		{
 			Game.Playing();
-			m_inventory = G.m_inventoryItems.Select(s => (s, s.m_nb)).ToList();
-			m_bar = (CStack[])G.m_itemsBarStacks.Clone();
-			m_selected = G.m_itemSelected;
+			m_inventory = new KeptInventory();
 			m_nbPickups = G.m_pickups.Count;
 		}
 
 		public void Dispose()
 		{
-			G.m_inventoryItems.Clear();
-			foreach (var (stack, nb) in m_inventory)
-			{
-				stack.m_nb = nb;
-				G.m_inventoryItems.Add(stack);
-			}
-			Array.Copy(m_bar, G.m_itemsBarStacks, m_bar.Length);
-			G.m_itemSelected = m_selected;
+			m_inventory.Dispose();
 			if (G.m_pickups.Count > m_nbPickups)
 				G.m_pickups.RemoveRange(m_nbPickups, G.m_pickups.Count - m_nbPickups);
 		}

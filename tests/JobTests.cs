@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -10,67 +9,21 @@ namespace GameTests
 	/// <summary>Helpers to play jobs in the world around the player.</summary>
 	public static class Jobs
 	{
-		public static T Field<T>(object o, string name)
-		{
-			return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-		}
-
 		public static List<string> Messages()
 		{
-			return Field<List<SScreenMessages.CGuiMessage>>(SScreenMessages.Inst, "m_guiMessages").Select(m => m.m_text).ToList();
+			return Game.Field<List<SScreenMessages.CGuiMessage>>(SScreenMessages.Inst, "m_guiMessages").Select(m => m.m_text).ToList();
 		}
 
 		/// <summary>A game in progress, past its intro, with no message showing.</summary>
 		public static void Ready()
 		{
-			Game.Playing();
-			if (SGame.Cinematic)
-				Game.Press(KeyCode.Escape);
-			Game.WaitFor(() => !SGame.Cinematic && SScreenMessages.Inst.GetNbMessages() == 0);
-		}
-
-		/// <summary>
-		/// Lays out the widgets as the scene did, away from the cells around the player: the bar
-		/// along the bottom, the stock at the upper left, the recipes to the left, the buttons in
-		/// the corners.
-		/// </summary>
-		public static void Layout()
-		{
-			SScreenInventory inv = SScreenInventory.Inst;
-			inv.m_btOpenInventory.m_parentAnchor = inv.m_btOpenInventory.m_coordsOrigin = EAnchor.LowerRight;
-			inv.m_btOpenInventory.SetXY(0, 0);
-			SScreenHud.Inst.m_btMenu.m_parentAnchor = SScreenHud.Inst.m_btMenu.m_coordsOrigin = EAnchor.UpperRight;
-			SScreenHud.Inst.m_btMenu.SetXY(0, 0);
-			inv.m_guiItemsBar.m_parentAnchor = EAnchor.LowerLeft;
-			inv.m_panelStock.m_parentAnchor = inv.m_panelStock.m_coordsOrigin = EAnchor.UpperLeft;
-			inv.m_stockScroll.m_parentAnchor = inv.m_stockScroll.m_coordsOrigin = EAnchor.UpperLeft;
-			inv.m_panelStock.m_width = 760;
-			inv.m_stockScroll.m_size.x = 740;
-			inv.m_stockScroll.SetXY(10, -60);
-			SScreenCrafting.Inst.m_panelCraft.m_x = SScreenCrafting.Inst.m_panelScroll.m_x = -700;
+			Game.PastIntro();
+			Game.WaitFor(() => SScreenMessages.Inst.GetNbMessages() == 0);
 		}
 
 		public static Vector2 Center(int2 p)
 		{
 			return new Vector2(p.x + 0.5f, p.y + 0.5f);
-		}
-
-		/// <summary>Holds a mouse button over world points, some frames on each.</summary>
-		public static void Hold(int button, int frames, params Vector2[] world)
-		{
-			Game.MouseAtWorld(world[0]);
-			Game.Step();
-			Input.SetMouseButton(button, true);
-			foreach (Vector2 w in world)
-			{
-				for (int i = 0; i < frames; i++)
-				{
-					Game.MouseAtWorld(w);
-					Game.Step();
-				}
-			}
-			Input.SetMouseButton(button, false);
-			Game.Step(2);
 		}
 
 		/// <summary>Presses the left button at one gui point, moves and releases it at another.</summary>
@@ -92,12 +45,12 @@ namespace GameTests
 
 		public static CGuiItem StockGui(CItem item)
 		{
-			return Field<List<CGuiItem>>(SScreenInventory.Inst, "m_guiStockItems").First(g => g.IsVisible() && g.m_stack != null && g.m_stack.m_item == item);
+			return Game.Field<List<CGuiItem>>(SScreenInventory.Inst, "m_guiStockItems").First(g => g.IsVisible() && g.m_stack != null && g.m_stack.m_item == item);
 		}
 
 		public static CGuiItem BarGui(int slot)
 		{
-			return Field<List<CGuiItem>>(SScreenInventory.Inst, "m_guiBarItems")[slot];
+			return Game.Field<List<CGuiItem>>(SScreenInventory.Inst, "m_guiBarItems")[slot];
 		}
 
 		/// <summary>Presses the use key facing the given cell.</summary>
@@ -114,21 +67,6 @@ namespace GameTests
 		{
 			return SItems.Inst.GetNbItemInInventory(item);
 		}
-
-		/// <summary>Selects the bar slot of an item with its number key.</summary>
-		public static void Select(CItem item)
-		{
-			CStack stack = SItems.Inst.GetStack(item);
-			int slot = SItems.Inst.GetItemBarSlot(stack);
-			if (slot < 0 || slot > 9)
-			{
-				// Slots past 9 have no key: the stack goes to the last keyed slot.
-				SItems.Inst.RemoveItemFromBar(stack);
-				SItems.Inst.SetItemToBar(stack, slot = 9);
-			}
-			Game.Press(slot == 9 ? KeyCode.Alpha0 : KeyCode.Alpha1 + slot);
-			Assert.Same(item, SItems.Inst.GetItemSelected());
-		}
 	}
 
 	/// <summary>
@@ -139,19 +77,15 @@ namespace GameTests
 	{
 		public readonly int2 P;
 		readonly Dictionary<int2, CCell> m_cells = new Dictionary<int2, CCell>();
-		readonly List<CStack> m_stacks;
-		readonly int[] m_nbs;
-		readonly CStack[] m_bar;
+		readonly KeptInventory m_inventory;
 		readonly List<CPickup> m_pickups = G.m_pickups.ToList();
 
 		public Site()
 		{
 			Jobs.Ready();
-			Jobs.Layout();
+			Game.Layout();
 			P = G.m_player.PosCell;
-			m_stacks = G.m_inventoryItems.ToList();
-			m_nbs = m_stacks.Select(s => s.m_nb).ToArray();
-			m_bar = (CStack[])G.m_itemsBarStacks.Clone();
+			m_inventory = new KeptInventory();
 			for (int x = -4; x <= 4; x++)
 			{
 				for (int y = -2; y <= 4; y++)
@@ -182,11 +116,7 @@ namespace GameTests
 				SWorld.Inst.SetContent(kv.Key, kv.Value.GetContent());
 				SWorld.Grid[kv.Key.x, kv.Key.y] = kv.Value;
 			}
-			G.m_inventoryItems.Clear();
-			G.m_inventoryItems.AddRange(m_stacks);
-			for (int i = 0; i < m_stacks.Count; i++)
-				m_stacks[i].m_nb = m_nbs[i];
-			m_bar.CopyTo(G.m_itemsBarStacks, 0);
+			m_inventory.Dispose();
 			G.m_itemSelected = null;
 			G.m_pickups.RemoveAll(x => !m_pickups.Contains(x));
 			Input.SetKey(KeyCode.LeftShift, false);
@@ -207,24 +137,24 @@ namespace GameTests
 				SItems.Inst.AddToInventory(GItems.miniaturizorMK1);
 				Vector2 dirt = Jobs.Center(site[1, -1]);
 				int nbDirt = Jobs.Nb(GItems.dirt);
-				Jobs.Hold(1, 10, dirt);
+				Game.Hold(1, 10, dirt);
 				Assert.InRange(site.Cell(1, -1).m_contentHP, 1, GItems.dirt.m_hpMax - 1);
-				Jobs.Hold(1, 30, dirt);
+				Game.Hold(1, 30, dirt);
 				Assert.Null(site.Cell(1, -1).GetContent());
 				Game.WaitFor(() => Jobs.Nb(GItems.dirt) == nbDirt + 1, 5);
 				Assert.DoesNotContain(G.m_pickups, x => x.m_item == GItems.dirt);
 
 				site.Set(1, -1, GItems.granit);
-				Jobs.Hold(1, 10, dirt);
+				Game.Hold(1, 10, dirt);
 				Assert.Equal(GItems.granit.m_hpMax, site.Cell(1, -1).m_contentHP);
 				Assert.Contains(SLoc.GetText("MESSAGE_CANNOT_DIG"), Jobs.Messages());
 
 				// A backwall goes after half a second, once the cell is empty.
 				site.Set(1, -1, null);
 				site.Set(1, -1, GItems.backwall, true);
-				Jobs.Hold(1, 20, dirt);
+				Game.Hold(1, 20, dirt);
 				Assert.NotNull(site.Cell(1, -1).GetBackwall());
-				Jobs.Hold(1, 40, dirt);
+				Game.Hold(1, 40, dirt);
 				Assert.Null(site.Cell(1, -1).GetBackwall());
 			}
 			Game.AssertNoException();
@@ -238,8 +168,8 @@ namespace GameTests
 				SItems.Inst.AddToInventory(GItems.miniaturizorMK1);
 				site.Set(2, 0, GItems.wallWood);
 				SWorld.Grid[site[2, 0].x, site[2, 0].y].m_contentHP = 30;
-				Jobs.Select(GItems.miniaturizorMK1);
-				Jobs.Hold(0, 120, Jobs.Center(site[2, 0]));
+				Game.Select(GItems.miniaturizorMK1);
+				Game.Hold(0, 120, Jobs.Center(site[2, 0]));
 				Assert.Equal(GItems.wallWood.m_hpMax, site.Cell(2, 0).m_contentHP);
 			}
 			Game.AssertNoException();
@@ -253,28 +183,28 @@ namespace GameTests
 				foreach (CItem item in new CItem[] { GItems.wallWood, GItems.platform, GItems.backwall, GItems.generatorSun, GItems.wallConcrete })
 					SItems.Inst.AddToInventory(item, 2);
 				int nbWall = Jobs.Nb(GItems.wallWood);
-				Jobs.Select(GItems.wallWood);
-				Jobs.Hold(0, 3, Jobs.Center(site[0, 0]));
+				Game.Select(GItems.wallWood);
+				Game.Hold(0, 3, Jobs.Center(site[0, 0]));
 				Assert.Null(site.Cell(0, 0).GetContent());
-				Jobs.Hold(0, 3, Jobs.Center(site[2, 0]));
+				Game.Hold(0, 3, Jobs.Center(site[2, 0]));
 				Assert.Same(GItems.wallWood, site.Cell(2, 0).GetContent());
 				Assert.Equal(nbWall - 1, Jobs.Nb(GItems.wallWood));
 
 				// A platform holds by its sides.
-				Jobs.Select(GItems.platform);
-				Jobs.Hold(0, 3, Jobs.Center(site[2, 1]));
+				Game.Select(GItems.platform);
+				Game.Hold(0, 3, Jobs.Center(site[2, 1]));
 				Assert.Null(site.Cell(2, 1).GetContent());
-				Jobs.Hold(0, 3, Jobs.Center(site[1, 0]));
+				Game.Hold(0, 3, Jobs.Center(site[1, 0]));
 				Assert.Same(GItems.platform, site.Cell(1, 0).GetContent());
 
-				Jobs.Select(GItems.backwall);
-				Jobs.Hold(0, 3, Jobs.Center(site[1, 1]));
+				Game.Select(GItems.backwall);
+				Game.Hold(0, 3, Jobs.Center(site[1, 1]));
 				Assert.Same(GItems.backwall, site.Cell(1, 1).GetBackwall());
 				Assert.Null(site.Cell(1, 1).GetContent());
 
 				int nbGenerator = Jobs.Nb(GItems.generatorSun);
-				Jobs.Select(GItems.generatorSun);
-				Jobs.Hold(0, 3, Jobs.Center(site[-2, 0]));
+				Game.Select(GItems.generatorSun);
+				Game.Hold(0, 3, Jobs.Center(site[-2, 0]));
 				Assert.Same(GItems.generatorSun, site.Cell(-2, 0).GetContent());
 				Assert.Equal(nbGenerator - 1, Jobs.Nb(GItems.generatorSun));
 
@@ -287,9 +217,9 @@ namespace GameTests
 				Assert.False(SScreenInventory.Inst.IsOpen());
 
 				// A wall placed over another one gives the old one back.
-				Jobs.Select(GItems.wallConcrete);
+				Game.Select(GItems.wallConcrete);
 				int nbPickups = G.m_pickups.Count(x => x.m_item == GItems.wallWood);
-				Jobs.Hold(0, 3, Jobs.Center(site[2, 1]));
+				Game.Hold(0, 3, Jobs.Center(site[2, 1]));
 				Assert.Same(GItems.wallConcrete, site.Cell(2, 1).GetContent());
 				Assert.Equal(nbPickups + 1, G.m_pickups.Count(x => x.m_item == GItems.wallWood));
 			}
@@ -314,15 +244,15 @@ namespace GameTests
 					(Vector2)site[1, -1] + new Vector2(0.5f, 0.8f),	// lower edge of the light's cell
 					(Vector2)site[2, 0] + new Vector2(0.1f, 0.5f),		// right edge of the light's cell
 				};
-				Jobs.Select(GItems.electricWire);
-				Jobs.Hold(0, 3, edges);
+				Game.Select(GItems.electricWire);
+				Game.Hold(0, 3, edges);
 				Assert.Equal(nb - 3, Jobs.Nb(GItems.electricWire));
 				Assert.True(site.Cell(0, -1).HasFlag(CCell.Flag_HasWireTop) && site.Cell(1, -1).HasFlag(CCell.Flag_HasWireTop)
 					&& site.Cell(1, 0).HasFlag(CCell.Flag_HasWireRight));
 				Assert.Equal(1, site.Cell(1, 0).m_electricity % 16);
 
 				// A drag that starts on a wire takes the wires back.
-				Jobs.Hold(0, 3, edges);
+				Game.Hold(0, 3, edges);
 				Assert.Equal(nb, Jobs.Nb(GItems.electricWire));
 				Assert.Equal(0, site.Cell(1, 0).m_electricity % 16);
 			}
@@ -347,8 +277,8 @@ namespace GameTests
 				// Number keys, the last selection key and the wheel.
 				SItems.Inst.AddToInventory(GItems.flashLight);
 				SItems.Inst.AddToInventory(GItems.potionHp, 3);
-				Jobs.Select(GItems.flashLight);
-				Jobs.Select(GItems.potionHp);
+				Game.Select(GItems.flashLight);
+				Game.Select(GItems.potionHp);
 				Game.Press(KeyCode.X);
 				Assert.Same(GItems.flashLight, SItems.Inst.GetItemSelected());
 				Game.Press(KeyCode.X);
@@ -382,7 +312,7 @@ namespace GameTests
 
 		static SScreenCrafting.GuiRecipe Recipe(CItem output)
 		{
-			return Jobs.Field<List<SScreenCrafting.GuiRecipe>>(SScreenCrafting.Inst, "m_guiRecipes").First(r => r.m_gui.IsVisible() && r.m_guiOut.m_stack.m_item == output);
+			return Game.Field<List<SScreenCrafting.GuiRecipe>>(SScreenCrafting.Inst, "m_guiRecipes").First(r => r.m_gui.IsVisible() && r.m_guiOut.m_stack.m_item == output);
 		}
 
 		[Fact]
@@ -394,7 +324,7 @@ namespace GameTests
 				site.Set(1, 0, GItems.autoBuilderMK1);
 				Jobs.Use(site[1, 0]);
 				Assert.True(craft.IsOpen());
-				Assert.Same(GItems.autoBuilderMK1.m_recipes, Jobs.Field<List<CRecipe>>(craft, "m_recipesOpened"));
+				Assert.Same(GItems.autoBuilderMK1.m_recipes, Game.Field<List<CRecipe>>(craft, "m_recipesOpened"));
 
 				SItems.Inst.AddToInventory(GItems.wood, 11);
 				int nbWall = Jobs.Nb(GItems.wallWood);
@@ -417,8 +347,8 @@ namespace GameTests
 				Assert.Equal(0, Jobs.Nb(GItems.lightGem));
 				Game.Step(2);
 				Assert.True(craft.IsOpen());
-				Assert.Same(GItems.autoBuilderMK2.m_recipes, Jobs.Field<List<CRecipe>>(craft, "m_recipesOpened"));
-				Assert.Contains(Jobs.Field<List<CGuiText>>(craft, "m_txtGroups"), t => t.IsVisible());
+				Assert.Same(GItems.autoBuilderMK2.m_recipes, Game.Field<List<CRecipe>>(craft, "m_recipesOpened"));
+				Assert.Contains(Game.Field<List<CGuiText>>(craft, "m_txtGroups"), t => t.IsVisible());
 				Jobs.Use(site[1, 0]);
 				Assert.False(craft.IsOpen());
 			}

@@ -12,32 +12,12 @@ namespace GameTests
 	/// <summary>Shared moves of the menu tests.</summary>
 	static class Menus
 	{
-		public static string SavePath(string name) => Path.Combine(Application.persistentDataPath, name + ".save");
-
-		public static T Field<T>(object o, string name) =>
-			(T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
-
 		/// <summary>A game past its intro, by day.</summary>
 		public static void InGame()
 		{
-			Game.Playing();
-			Game.Step(2);
-			if (SGame.Cinematic)
-				Game.Press(KeyCode.Escape);
-			Game.WaitFor(() => !SGame.Cinematic && SScreenHud.Inst.IsActive(true));
+			Game.PastIntro();
+			Game.WaitFor(() => SScreenHud.Inst.IsActive(true));
 			GVars.m_clock = 0.3f;
-		}
-
-		/// <summary>Home, quitting the game in progress as the pause's Quit does.</summary>
-		public static void QuitToHome()
-		{
-			Game.Start();
-			if (SGame.Playing)
-			{
-				SSingleton<SGame>.Inst.QuitGame();
-				SScreenHome.Inst.Activate(false);
-			}
-			Game.ToHome();
 		}
 
 		public static void OpenPause()
@@ -46,23 +26,11 @@ namespace GameTests
 			Game.WaitFor(() => SScreenPause.Inst.IsActive(true));
 		}
 
-		/// <summary>Clicks a widget where its screen lays it out (the lines of the save list do not overlap).</summary>
-		public static void ClickInPlace(CGui widget)
-		{
-			Game.WaitFor(() => !widget.GetScreen().IsInputLocked() && widget.GetScreen().IsActive(true));
-			Game.MouseAtGui(widget.GetRect().center);
-			Game.Step(2);
-			Input.SetMouseButton(0, true);
-			Game.Step();
-			Input.SetMouseButton(0, false);
-			Game.Step();
-		}
-
 		/// <summary>The load / save button and the delete button of a line of the save list.</summary>
 		public static (CGuiButton bt, CGuiButton delete) SaveLine(int i)
 		{
-			object line = Field<Array>(SScreenSave.Inst, "m_lines").GetValue(i);
-			return (Field<CGuiButton>(line, "m_bt"), Field<CGuiButton>(line, "m_btDelete"));
+			object line = Game.Field<Array>(SScreenSave.Inst, "m_lines").GetValue(i);
+			return (Game.Field<CGuiButton>(line, "m_bt"), Game.Field<CGuiButton>(line, "m_btDelete"));
 		}
 
 		public static void WaitLoaded()
@@ -152,7 +120,7 @@ namespace GameTests
 		public void SaveUnderANameThenLoadItFromTheList()
 		{
 			Menus.InGame();
-			File.Delete(Menus.SavePath("Menu test"));
+			File.Delete(Game.SavePath("Menu test"));
 			Menus.OpenPause();
 			Game.Click(SScreenPause.Inst.m_btSave);
 			Game.WaitFor(() => SScreenSave.Inst.IsActive(true));
@@ -162,7 +130,7 @@ namespace GameTests
 			// The input hands the Enter to the screen the frame after
 			Input.SetInputString("\r");
 			Game.Step(2);
-			Assert.True(File.Exists(Menus.SavePath("Menu test")));
+			Assert.True(File.Exists(Game.SavePath("Menu test")));
 			string saved = Menus.Snapshot();
 			Game.WaitFor(() => !SScreenSave.Inst.IsActive(false) && !SScreenPause.Inst.IsActive(false));
 			Assert.False(G.m_isPaused);
@@ -179,7 +147,7 @@ namespace GameTests
 			Game.Click(SScreenPause.Inst.m_btLoad);
 			Game.WaitFor(() => SScreenSave.Inst.IsActive(true));
 			Assert.Equal("Menu test", Menus.SaveLine(0).bt.m_text);
-			Menus.ClickInPlace(Menus.SaveLine(0).bt);
+			Game.Click(Menus.SaveLine(0).bt, false);
 			Game.WaitFor(() => SGame.Playing, 120);
 			Assert.Equal(saved, Menus.Snapshot());
 			Game.Step(2);
@@ -195,7 +163,7 @@ namespace GameTests
 				File.Delete(f);
 			for (int i = 0; i < 3; i++)
 				Game.Press(KeyCode.F5);
-			Assert.True(File.Exists(Menus.SavePath("QuickSaveA")) && File.Exists(Menus.SavePath("QuickSaveB")) && File.Exists(Menus.SavePath("QuickSaveC")));
+			Assert.True(File.Exists(Game.SavePath("QuickSaveA")) && File.Exists(Game.SavePath("QuickSaveB")) && File.Exists(Game.SavePath("QuickSaveC")));
 			// The fourth takes the oldest slot
 			GVars.m_autoBuilderLevelBuilt = 7;
 			Game.Press(KeyCode.F5);
@@ -229,38 +197,25 @@ namespace GameTests
 		}
 
 		[Fact]
-		public void AutoSaveAtDawn()
-		{
-			Menus.InGame();
-			File.Delete(Menus.SavePath("Auto-save"));
-			int nights = GVars.m_nbNightsSurvived;
-			GVars.m_clock = SGame.NightDuration / 2 - 0.00005f;
-			Game.StepFor(1);
-			Assert.True(File.Exists(Menus.SavePath("Auto-save")));
-			Assert.Equal(nights + 1, GVars.m_nbNightsSurvived);
-			Game.AssertNoException();
-		}
-
-		[Fact]
 		public void DeleteASaveFromTheList()
 		{
-			Menus.QuitToHome();
-			File.WriteAllText(Menus.SavePath("To delete"), "x");
+			Game.ToHome();
+			File.WriteAllText(Game.SavePath("To delete"), "x");
 			Game.Click(SScreenHome.Inst.m_btLoad);
 			Game.WaitFor(() => SScreenSave.Inst.IsActive(true));
 			Assert.Equal("To delete", Menus.SaveLine(0).bt.m_text);
-			object line = Menus.Field<Array>(SScreenSave.Inst, "m_lines").GetValue(0);
-			Assert.Equal(File.GetLastWriteTime(Menus.SavePath("To delete")).ToString("yyyy-MM-dd HH:mm"), Menus.Field<CGuiText>(line, "m_txtDate").m_str.Str);
-			Menus.ClickInPlace(Menus.SaveLine(0).delete);
+			object line = Game.Field<Array>(SScreenSave.Inst, "m_lines").GetValue(0);
+			Assert.Equal(File.GetLastWriteTime(Game.SavePath("To delete")).ToString("yyyy-MM-dd HH:mm"), Game.Field<CGuiText>(line, "m_txtDate").m_str.Str);
+			Game.Click(Menus.SaveLine(0).delete, false);
 			Game.WaitFor(() => SScreenPopup.Inst.IsActive(true));
 			Game.Click(SScreenPopup.Inst.m_bt2);
 			Game.WaitFor(() => !SScreenPopup.Inst.IsActive(false));
-			Assert.True(File.Exists(Menus.SavePath("To delete")));
-			Menus.ClickInPlace(Menus.SaveLine(0).delete);
+			Assert.True(File.Exists(Game.SavePath("To delete")));
+			Game.Click(Menus.SaveLine(0).delete, false);
 			Game.WaitFor(() => SScreenPopup.Inst.IsActive(true));
 			Game.Click(SScreenPopup.Inst.m_bt1);
 			Game.WaitFor(() => !SScreenPopup.Inst.IsActive(false));
-			Assert.False(File.Exists(Menus.SavePath("To delete")));
+			Assert.False(File.Exists(Game.SavePath("To delete")));
 			Assert.False(Menus.SaveLine(0).bt.IsVisible() && Menus.SaveLine(0).bt.m_text == "To delete");
 			Game.Press(KeyCode.Escape);
 			Game.WaitFor(() => !SScreenSave.Inst.IsActive(false));
@@ -279,11 +234,11 @@ namespace GameTests
 			foreach (byte[] bytes in new[] { Encoding.ASCII.GetBytes("not a saved game"), good.Take(good.Length / 2).ToArray() })
 			{
 				Menus.InGame();
-				File.WriteAllBytes(Menus.SavePath("Broken"), bytes);
+				File.WriteAllBytes(Game.SavePath("Broken"), bytes);
 				Menus.OpenPause();
 				Game.Click(SScreenPause.Inst.m_btLoad);
 				Game.WaitFor(() => SScreenSave.Inst.IsActive(true));
-				Menus.ClickInPlace(Menus.SaveLine(0).bt);
+				Game.Click(Menus.SaveLine(0).bt, false);
 				Game.WaitFor(() => SScreenPopup.Inst.IsActive(true), 120);
 				Assert.Contains(texts[n++], SScreenPopup.Inst.m_txtText.m_str.Str.Replace("\n", " "));
 				Assert.False(SScreenLoading.Inst.IsActive(false));
@@ -291,7 +246,7 @@ namespace GameTests
 				Assert.False(SGame.Playing || G.m_isPaused);
 				Game.Click(SScreenPopup.Inst.m_bt1);
 				Game.WaitFor(() => !SScreenPopup.Inst.IsActive(false));
-				File.Delete(Menus.SavePath("Broken"));
+				File.Delete(Game.SavePath("Broken"));
 				Game.Press(KeyCode.Escape);
 				Game.WaitFor(() => SScreenHome.Inst.IsActive(true));
 			}
@@ -304,7 +259,7 @@ namespace GameTests
 			Menus.InGame();
 			SSingleton<SItems>.Inst.AddToInventory(GItems.rock, 2);
 			Game.Step(2);
-			CGuiItem slot = Menus.Field<List<CGuiItem>>(SScreenInventory.Inst, "m_guiBarItems").First(s => s.m_stack != null && s.m_stack.m_item == GItems.rock);
+			CGuiItem slot = Game.Field<List<CGuiItem>>(SScreenInventory.Inst, "m_guiBarItems").First(s => s.m_stack != null && s.m_stack.m_item == GItems.rock);
 			Game.MouseAtGui(slot.GetRect().center);
 			Game.Step(2);
 			CGuiPanel panel = SScreenTooltip.Inst.m_panel;
@@ -327,7 +282,7 @@ namespace GameTests
 			GVars.m_nbNightsSurvived = 9;
 			GVars.m_brokenHeart = true;
 			GVars.m_eruptionTime = 5;
-			Menus.QuitToHome();
+			Game.ToHome();
 			Game.Click(SScreenHome.Inst.m_btNew);
 			Game.WaitFor(() => SScreenChooseDifficulty.Inst.IsActive(true));
 			Game.Click(SScreenChooseDifficulty.Inst.m_btEasy);
@@ -337,26 +292,26 @@ namespace GameTests
 			Assert.False(GVars.m_brokenHeart);
 			Assert.Equal(0, GVars.m_eruptionTime);
 			// Quit so the next test starts a Normal game
-			Menus.QuitToHome();
+			Game.ToHome();
 			Game.AssertNoException();
 		}
 
 		[Fact]
 		public void RebindingAControlChangesItsKeyAndPersists()
 		{
-			Menus.QuitToHome();
+			Game.ToHome();
 			Game.Click(SScreenHome.Inst.m_btOptions);
 			Game.Click(SScreenOptions.Inst.m_btControls);
 			Game.WaitFor(() => SScreenControls.Inst.IsActive(true) && !SScreenOptions.Inst.IsActive(false));
-			object line = Menus.Field<Array>(SScreenControls.Inst, "m_guiInputs").GetValue(SInputs.m_inputs.IndexOf(SInputs.help));
-			CGuiButton bt = Menus.Field<CGuiButton[]>(line, "m_bts")[0];
-			Menus.ClickInPlace(bt);
+			object line = Game.Field<Array>(SScreenControls.Inst, "m_guiInputs").GetValue(SInputs.m_inputs.IndexOf(SInputs.help));
+			CGuiButton bt = Game.Field<CGuiButton[]>(line, "m_bts")[0];
+			Game.Click(bt, false);
 			Game.Press(KeyCode.F6);
 			Assert.Equal(KeyCode.F6, SInputs.help.m_keyCodes[0]);
 			Assert.Equal("F6", bt.m_text);
 			Game.Click(SScreenControls.Inst.m_btOk);
 			Game.WaitFor(() => !SScreenControls.Inst.IsActive(false));
-			Assert.Contains("i\tInput_Help_0\t" + (int)KeyCode.F6, File.ReadAllText(Path.Combine(Application.persistentDataPath, "prefs.txt")));
+			Assert.Contains("i\tInput_Help_0\t" + (int)KeyCode.F6, Game.Prefs());
 
 			Menus.InGame();
 			Game.Press(KeyCode.F1);
@@ -376,26 +331,11 @@ namespace GameTests
 	[Collection("8 Menus")]
 	public class OptionsTests
 	{
-		static string Prefs() => File.ReadAllText(Path.Combine(Application.persistentDataPath, "prefs.txt"));
-
 		static void OpenOptions()
 		{
-			Menus.QuitToHome();
+			Game.ToHome();
 			Game.Click(SScreenHome.Inst.m_btOptions);
 			Game.WaitFor(() => SScreenOptions.Inst.IsActive(true));
-		}
-
-		static void Choose(CGuiDropDownList list, string name)
-		{
-			Game.Click(list);
-			int row = list.m_texts.IndexOf(name);
-			Rect r = list.GetRect();
-			Game.MouseAtGui(new Vector2(r.center.x, r.y - (row + 0.5f) * list.m_textListSize));
-			Game.Step(2);
-			Input.SetMouseButton(0, true);
-			Game.Step();
-			Input.SetMouseButton(0, false);
-			Game.Step(2);
 		}
 
 		[Fact]
@@ -406,15 +346,15 @@ namespace GameTests
 			try
 			{
 				OpenOptions();
-				Choose(SScreenOptions.Inst.m_btLanguage, "French");
+				Game.Choose(SScreenOptions.Inst.m_btLanguage, "French");
 				Assert.Equal("french", SLoc.GetLanguage());
 				Assert.Equal("Réglages", SScreenOptions.Inst.m_btPanel.m_title);
 				Assert.Equal("Volume:", SScreenOptions.Inst.m_txtVolume.m_str.Str);
 				Assert.Equal("Roche", GItems.rock.Name);
 				Assert.Equal("French", SScreenOptions.Inst.m_btLanguage.m_text);
-				Assert.Contains("s\tLanguageSelectedInGame\tfrench", Prefs());
+				Assert.Contains("s\tLanguageSelectedInGame\tfrench", Game.Prefs());
 
-				Choose(SScreenOptions.Inst.m_btLanguage, "English");
+				Game.Choose(SScreenOptions.Inst.m_btLanguage, "English");
 				Assert.Equal("english", SLoc.GetLanguage());
 				Assert.Equal("Options", SScreenOptions.Inst.m_btPanel.m_title);
 				Assert.Equal("Rock", GItems.rock.Name);
@@ -436,11 +376,11 @@ namespace GameTests
 		{
 			SDataOptions options = SSingleton<SDataOptions>.Inst;
 			OpenOptions();
-			AudioSource music = Menus.Field<AudioSource>(SSingletonMono<SAudio>.Inst, "m_music");
+			AudioSource music = Game.Music;
 			Game.Click(SScreenOptions.Inst.m_btSound);
 			Assert.False(options.Sound);
 			Assert.Equal(SLoc.GetText("COMMON_NO"), SScreenOptions.Inst.m_btSound.m_text);
-			Game.StepFor(1.2f);
+			Game.WaitFor(() => music.volume == 0, 5);
 			Assert.Equal(0, music.volume);
 
 			Game.Click(SScreenOptions.Inst.m_btSound);
@@ -454,10 +394,10 @@ namespace GameTests
 			Input.SetMouseButton(0, false);
 			Game.Step();
 			Assert.Equal(0.3f, options.SoundVolume, 3);
-			Game.StepFor(1.2f);
+			Game.WaitFor(() => Math.Abs(music.volume - SAudio.MusicVolume * 0.3f) < 0.0005f, 5);
 			Assert.Equal(SAudio.MusicVolume * 0.3f, music.volume, 3);
-			Assert.Contains("i\tSound\t1", Prefs());
-			Assert.Contains("f\tSoundVolume\t0.3", Prefs());
+			Assert.Contains("i\tSound\t1", Game.Prefs());
+			Assert.Contains("f\tSoundVolume\t0.3", Game.Prefs());
 
 			options.SoundVolume = 1;
 			Game.Press(KeyCode.Escape);
@@ -475,14 +415,14 @@ namespace GameTests
 			Game.Click(SScreenOptions.Inst.m_btFullscreen);
 			Assert.Equal(!full, options.FullScreen);
 			Assert.Equal(!full, Screen.fullScreen);
-			Choose(SScreenOptions.Inst.m_btResolution, "800x600");
+			Game.Choose(SScreenOptions.Inst.m_btResolution, "800x600");
 			Assert.Equal((800, 600), (Screen.width, Screen.height));
 			Assert.Equal("800x600", SScreenOptions.Inst.m_btResolution.m_text);
-			Assert.Contains("i\tResX\t800", Prefs());
-			Assert.Contains("i\tFullScreen\t" + (full ? 0 : 1), Prefs());
+			Assert.Contains("i\tResX\t800", Game.Prefs());
+			Assert.Contains("i\tFullScreen\t" + (full ? 0 : 1), Game.Prefs());
 
 			Game.Click(SScreenOptions.Inst.m_btFullscreen);
-			Choose(SScreenOptions.Inst.m_btResolution, res);
+			Game.Choose(SScreenOptions.Inst.m_btResolution, res);
 			Assert.Equal(res, Screen.width + "x" + Screen.height);
 			Game.Press(KeyCode.Escape);
 			Game.WaitFor(() => !SScreenOptions.Inst.IsActive(false));

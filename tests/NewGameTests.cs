@@ -11,14 +11,6 @@ namespace GameTests
 		[Fact]
 		public void NewGameFromHomeStartsPlaying()
 		{
-			// A game in progress is left through the menu's quit.
-			Game.Start();
-			if (SGame.Playing)
-			{
-				Jobs.Ready();
-				Game.Click(SScreenHud.Inst.m_btMenu);
-				Game.Click(SScreenPause.Inst.m_btQuit);
-			}
 			Game.ToHome();
 			GVars.m_difficulty = (int)GPlayerParam.Difficulty.Easy;
 			Game.Click(SScreenHome.Inst.m_btNew);

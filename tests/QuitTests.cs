@@ -11,11 +11,6 @@ namespace GameTests
 		[Fact]
 		public void HomeQuitEndsLoopAndClosesSimulation()
 		{
-			if (SGame.Playing)
-			{	// Back to Home through the pause screen's Quit
-				SScreenPause.Inst.Activate();
-				Game.Click(SScreenPause.Inst.m_btQuit);
-			}
 			Game.ToHome();
 			StringWriter log = new StringWriter();
 			TextWriter console = Console.Out;

@@ -1,26 +1,12 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
-using Xunit.Sdk;
 
 namespace GameTests
 {
-	/// <summary>Runs a class's tests in the order they are written.</summary>
-	public class ByDeclaration : ITestCaseOrderer
-	{
-		public IEnumerable<T> OrderTestCases<T>(IEnumerable<T> testCases) where T : ITestCase
-		{
-			return testCases.OrderBy(t => t.TestMethod.Method.ToRuntimeMethod().MetadataToken);
-		}
-	}
-
 	[Collection("1 Start")]
 	[TestCaseOrderer("GameTests.ByDeclaration", "Tests")]
 	public class StartTests
@@ -53,20 +39,11 @@ namespace GameTests
 		{
 			Game.Start();
 			SScreenLauncher launcher = SScreenLauncher.Inst;
-			FieldInfo frame = typeof(SScreen).GetField("m_activationFrame", BindingFlags.NonPublic | BindingFlags.Instance);
-			Assert.Equal(11, (int)frame.GetValue(launcher));
+			Assert.Equal(11, Game.Field<int>(launcher, "m_activationFrame"));
 			Assert.True(SSingleton<SInputs>.IsAnchored && SSingleton<SWorldDll>.IsAnchored && SSingleton<SWorld>.IsAnchored);
 			Assert.Equal("1920x1080", launcher.m_btResolution.m_texts[0]);
 
-			// Opens the list, then picks its fifth line: 1280x720
-			Game.Click(launcher.m_btResolution);
-			Rect box = launcher.m_btResolution.GetRect();
-			Game.MouseAtGui(box.center - Vector2.up * (4.5f * launcher.m_btResolution.m_textListSize + 0.5f * box.height));
-			Game.Step(2);
-			Input.SetMouseButton(0, true);
-			Game.Step();
-			Input.SetMouseButton(0, false);
-			Game.Step();
+			Game.Choose(launcher.m_btResolution, "1280x720");
 			SDataOptions options = SSingleton<SDataOptions>.Inst;
 			Assert.Equal(1280, options.ResX);
 			Assert.Equal(720, options.ResY);
@@ -75,7 +52,7 @@ namespace GameTests
 			bool full = options.FullScreen;
 			Game.Click(launcher.m_btFullscreen);
 			Assert.Equal(!full, options.FullScreen);
-			string prefs = File.ReadAllText(Path.Combine(Game.DataPath, "prefs.txt"));
+			string prefs = Game.Prefs();
 			Assert.Contains("ResX\t1280", prefs);
 			Assert.Contains("FullScreen\t" + (full ? 0 : 1), prefs);
 
@@ -84,9 +61,8 @@ namespace GameTests
 			Game.WaitFor(() => SScreenHome.Inst.IsActive(true));
 			int build = int.Parse(Resources.Load<TextAsset>("build_version").text) + 1;
 			Assert.Contains("(build " + build + ")", SScreenHome.Inst.m_txtVersion.m_str.Str);
-			AudioSource music = SSingletonMono<SAudio>.Inst.transform.Find("Music").GetComponent<AudioSource>();
-			Assert.Equal("Menu", music.clip.name);
-			Assert.True(music.isPlaying);
+			Assert.Equal("Menu", Game.Music.clip.name);
+			Assert.True(Game.Music.isPlaying);
 			Game.AssertNoException();
 		}
 
@@ -114,18 +90,9 @@ namespace GameTests
 		}
 
 		[Fact]
-		public void SoundOptionsAndLoopFade()
+		public void SoundLoopFades()
 		{
 			Game.ToHome();
-			SDataOptions options = SSingleton<SDataOptions>.Inst;
-			AudioSource music = SSingletonMono<SAudio>.Inst.transform.Find("Music").GetComponent<AudioSource>();
-			options.SoundVolume = 0.5f;
-			Game.WaitFor(() => music.volume == SAudio.MusicVolume * 0.5f, 5);
-			options.Sound = false;
-			Game.WaitFor(() => music.volume == 0, 5);
-			options.Sound = true;
-			options.SoundVolume = 1;
-
 			// A loop is kept up by PlayLoop each frame, then fades out and stops once not called
 			for (int i = 0; i < 20; i++)
 			{

@@ -20,19 +20,9 @@ namespace GameTests
 
 		public Arena(bool pool = false)
 		{
-			Game.Playing();
-			Game.Step();
-			if (SGame.Cinematic)
-			{
-				Game.Press(KeyCode.Escape);
-				Game.WaitFor(() => !SGame.Cinematic);
-			}
+			Game.PastIntro();
 			Game.WaitFor(() => G.m_simuTime > SGame.GameStartTime + 2);
-			// The bar lies at the bottom of the screen, as the scene's layout has it, not over the world
-			CGui bar = SScreenInventory.Inst.m_guiItemsBar, bt = SScreenInventory.Inst.m_btOpenInventory;
-			bar.m_parentAnchor = bt.m_parentAnchor = EAnchor.LowerLeft;
-			bar.SetXY(0, 0);
-			bt.SetXY(1320, 44);
+			Game.Layout();
 			m_playerPos = G.m_player.Pos;
 			m_clock = GVars.m_clock;
 			X0 = G.m_player.PosCell.x;
@@ -185,14 +175,9 @@ namespace GameTests
 			{
 				// Placed from the bar with the left button, as the player does
 				SSingleton<SItems>.Inst.AddToInventory(GItems.turret360);
-				int slot = SSingleton<SItems>.Inst.GetItemBarSlot(SSingleton<SItems>.Inst.GetStack(GItems.turret360));
-				Game.Press(KeyCode.Alpha1 + slot);
+				Game.Select(GItems.turret360);
 				int2 cell = new int2(a.X0 + 2, a.Y0);
-				Game.MouseAtWorld((Vector2)cell + Vector2.one * 0.5f);
-				Game.Step();
-				Input.SetMouseButton(0, true);
-				Game.Step(2);
-				Input.SetMouseButton(0, false);
+				Game.Hold(0, 2, Jobs.Center(cell));
 				Assert.Equal(GItems.turret360, SWorld.Grid[cell.x, cell.y].GetContent());
 				Game.Step(15);
 				CUnitDefense turret = G.m_units.OfType<CUnitDefense>().Single(d => d.PosCell == cell);

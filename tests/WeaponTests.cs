@@ -11,9 +11,8 @@ namespace GameTests
 		static CItem_Weapon Take(CItem_Weapon weapon)
 		{
 			weapon.Reset();
-			CStack stack = SSingleton<SItems>.Inst.AddToInventory(weapon);
-			Game.Press(KeyCode.Alpha1 + SSingleton<SItems>.Inst.GetItemBarSlot(stack));
-			Assert.Equal(weapon, SSingleton<SItems>.Inst.GetItemSelected());
+			SSingleton<SItems>.Inst.AddToInventory(weapon);
+			Game.Select(weapon);
 			return weapon;
 		}
 

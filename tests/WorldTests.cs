@@ -123,7 +123,7 @@ namespace GameTests
 			SSingleton<SGame>.Inst.LoadGame("WorldTests");
 			Assert.False(SGame.Playing);
 			Game.WaitFor(() => SGame.Playing && !SScreenLoading.Inst.IsActive(false), 120);
-			System.IO.File.Delete(System.IO.Path.Combine(Game.DataPath, "WorldTests.save"));
+			System.IO.File.Delete(Game.SavePath("WorldTests"));
 
 			int[] list = SWorld.CellsWithForce.GetArray().Take(SWorld.CellsWithForce.Count).ToArray();
 			Assert.Equal(list.Length, list.Distinct().Count());

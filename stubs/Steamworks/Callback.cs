@@ -20,21 +20,8 @@ namespace Steamworks
 			cb.m_func = func;
 			s_registered.Add(cb);
 			if (typeof(T) == typeof(UserStatsReceived_t) && SteamAPI.ClientSignedIn)
-			{
-				object data = new UserStatsReceived_t { m_nGameID = 0, m_eResult = EResult.k_EResultOK };
-				func((T)data);
-			}
+				func(default(T));
 			return cb;
-		}
-
-		public void Unregister()
-		{
-			s_registered.Remove(this);
-		}
-
-		public void Dispose()
-		{
-			Unregister();
 		}
 
 		internal static void Dispatch(T param)

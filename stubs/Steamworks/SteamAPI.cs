@@ -15,9 +15,5 @@ namespace Steamworks
 		{
 			SteamUserStats.DispatchIfReceived();
 		}
-
-		public static void Shutdown()
-		{
-		}
 	}
 }

@@ -66,7 +66,7 @@ namespace Steamworks
 			s_requested = false;
 			Copy(s_storedInt, s_statsInt);
 			Copy(s_storedFloat, s_statsFloat);
-			Callback<UserStatsReceived_t>.Dispatch(new UserStatsReceived_t { m_nGameID = 0, m_eResult = EResult.k_EResultOK });
+			Callback<UserStatsReceived_t>.Dispatch(default(UserStatsReceived_t));
 		}
 
 		static void Copy<T>(Dictionary<string, T> from, Dictionary<string, T> to)

@@ -23,7 +23,6 @@ namespace UnityEngine
 			}
 		}
 		public static bool isEditor => false;
-		public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
 		public static SystemLanguage systemLanguage => SystemLanguage.English;
 		public static bool runInBackground { get; set; }
 		public static int targetFrameRate { get; set; } = -1;
@@ -102,17 +101,6 @@ namespace UnityEngine
 		public static void SetInt(string key, int value) => Set(key, value);
 		public static void SetFloat(string key, float value) => Set(key, value);
 		public static void SetString(string key, string value) => Set(key, value ?? "");
-		public static bool HasKey(string key) => Prefs.ContainsKey(key);
-		public static void DeleteKey(string key)
-		{
-			if (Prefs.Remove(key))
-				Save();
-		}
-		public static void DeleteAll()
-		{
-			Prefs.Clear();
-			Save();
-		}
 		public static void Save()
 		{
 			if (s_prefs == null)

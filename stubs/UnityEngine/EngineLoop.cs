@@ -54,7 +54,7 @@ namespace UnityEngine
 			ProcessDestroy();
 		}
 
-		static bool Runnable(MonoBehaviour mb) => !mb.m_destroyed && mb.m_awoken && mb.enabled && mb.m_go.activeInHierarchy;
+		static bool Runnable(MonoBehaviour mb) => !mb.m_destroyed && mb.m_awoken && mb.m_go.activeInHierarchy;
 
 		static List<MonoBehaviour> Behaviours()
 		{
@@ -180,14 +180,13 @@ namespace UnityEngine
 
 	public static class Time
 	{
+		const float MaximumDeltaTime = 0.3333333f;
 		static float s_timeScale = 1f;
 
 		public static int frameCount { get; private set; }
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
-		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
 		public static float timeScale
 		{
 			get => s_timeScale;
@@ -200,9 +199,8 @@ namespace UnityEngine
 		{
 			float dt = RawFrameTime;
 			frameCount++;
-			unscaledDeltaTime = dt;
 			realtimeSinceStartup += dt;
-			deltaTime = Math.Min(dt, maximumDeltaTime) * s_timeScale;
+			deltaTime = Math.Min(dt, MaximumDeltaTime) * s_timeScale;
 			time += deltaTime;
 		}
 	}

@@ -66,17 +66,10 @@ namespace UnityEngine
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 		public Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
 
-		public float sqrMagnitude => x * x + y * y + z * z;
-		public float magnitude => (float)Math.Sqrt(sqrMagnitude);
-
 		public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 		public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-		public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
 		public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-		public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
 		public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
-		public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 9.99999944E-11f;
-		public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
 		public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
 
 		public bool Equals(Vector3 o) => x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z);
@@ -115,20 +108,6 @@ namespace UnityEngine
 				(float)(cx * cy * cz + sx * sy * sz));
 		}
 		public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
-
-		public Vector3 eulerAngles
-		{
-			get
-			{
-				double sinx = 2.0 * (w * x - y * z);
-				sinx = Math.Max(-1.0, Math.Min(1.0, sinx));
-				double ax = Math.Asin(sinx);
-				double ay = Math.Atan2(2.0 * (w * y + x * z), 1.0 - 2.0 * (x * x + y * y));
-				double az = Math.Atan2(2.0 * (w * z + x * y), 1.0 - 2.0 * (x * x + z * z));
-				return new Vector3(Norm(ax), Norm(ay), Norm(az));
-			}
-		}
-		static float Norm(double rad) => Mathf.Repeat((float)(rad * Mathf.Rad2Deg), 360f);
 	}
 
 	public static class Mathf
@@ -252,9 +231,8 @@ namespace UnityEngine
 	public struct Bounds
 	{
 		public Vector3 center;
-		Vector3 m_extents;
-		public Bounds(Vector3 center, Vector3 size) { this.center = center; m_extents = size * 0.5f; }
-		public Vector3 size { get => m_extents * 2f; set => m_extents = value * 0.5f; }
+		public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
+		public Vector3 size { get; }
 	}
 
 	public struct Resolution

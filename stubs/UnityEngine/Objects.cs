@@ -13,8 +13,6 @@ namespace UnityEngine
 
 		public virtual string name { get => m_name; set => m_name = value ?? ""; }
 
-		internal bool IsAlive => !m_destroyed;
-
 		public static bool operator ==(Object a, Object b)
 		{
 			bool an = a is null || a.m_destroyed, bn = b is null || b.m_destroyed;
@@ -59,7 +57,7 @@ namespace UnityEngine
 				if (!go.activeInHierarchy)
 					continue;
 				foreach (Component c in go.m_components)
-					if (c is T t && !(c is Behaviour b && !b.enabled))
+					if (c is T t)
 						res.Add(t);
 			}
 			return res.ToArray();
@@ -69,14 +67,11 @@ namespace UnityEngine
 	public sealed class GameObject : Object
 	{
 		internal static readonly List<GameObject> s_all = new List<GameObject>();
-		internal static long s_nextOrder;
 		internal readonly List<Component> m_components = new List<Component>();
 		internal bool m_activeSelf = true;
 		internal bool m_isAsset;
-		internal long m_order;
 		Transform m_transform;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { }
 		internal GameObject(string name, bool asset)
 		{
@@ -85,13 +80,11 @@ namespace UnityEngine
 			m_transform = new Transform();
 			m_transform.m_go = this;
 			m_components.Add(m_transform);
-			m_order = s_nextOrder++;
 			if (!asset)
 				s_all.Add(this);
 		}
 
 		public Transform transform => m_transform;
-		public GameObject gameObject => this;
 		public int layer { get; set; }
 		public bool activeSelf => m_activeSelf;
 		public bool activeInHierarchy
@@ -219,7 +212,6 @@ namespace UnityEngine
 		public override string name { get => m_go.name; set => m_go.name = value; }
 
 		public T GetComponent<T>() => m_go.GetComponent<T>();
-		public Component GetComponent(Type type) => m_go.GetComponent(type);
 		public T GetComponentInChildren<T>() => m_go.GetComponentInChildren<T>();
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_go.GetComponentsInChildren<T>(includeInactive);
 
@@ -235,22 +227,11 @@ namespace UnityEngine
 
 	public class Behaviour : Component
 	{
-		bool m_enabled = true;
-		public bool enabled
-		{
-			get => m_enabled;
-			set
-			{
-				if (m_enabled == value)
-					return;
-				m_enabled = value;
-				if (this is MonoBehaviour mb && m_go != null && m_go.activeInHierarchy && mb.m_awoken)
-					mb.SendMessageNow(value ? "OnEnable" : "OnDisable");
-			}
-		}
+		// Nothing here turns a behaviour off.
+		public bool enabled => true;
 	}
 
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal Transform m_parent;
 		internal readonly List<Transform> m_children = new List<Transform>();
@@ -261,7 +242,6 @@ namespace UnityEngine
 		public Transform parent { get => m_parent; set => SetParent(value, true); }
 		public int childCount => m_children.Count;
 		public Transform GetChild(int index) => m_children[index];
-		public IEnumerator GetEnumerator() => m_children.ToArray().GetEnumerator();
 
 		internal Vector3 lossyScale => m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale);
 		public Vector3 position
@@ -271,11 +251,10 @@ namespace UnityEngine
 		}
 		public Vector3 localScale { get => m_localScale; set => m_localScale = value; }
 		public Quaternion localRotation { get => m_localRotation; set => m_localRotation = value; }
-		public Vector3 eulerAngles { get => m_localRotation.eulerAngles; set => m_localRotation = Quaternion.Euler(value); }
+		public Vector3 eulerAngles { set => m_localRotation = Quaternion.Euler(value); }
 
 		static Vector3 Unscale(Vector3 v, Vector3 s) => new Vector3(s.x != 0f ? v.x / s.x : 0f, s.y != 0f ? v.y / s.y : 0f, s.z != 0f ? v.z / s.z : 0f);
 
-		public void SetParent(Transform p) => SetParent(p, true);
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			bool wasActive = m_go.activeInHierarchy;
@@ -322,7 +301,7 @@ namespace UnityEngine
 					else
 					{
 						mb.StopAllCoroutines();
-						if (mb.enabled && mb.m_awoken)
+						if (mb.m_awoken)
 							mb.SendMessageNow("OnDisable");
 					}
 				}
@@ -345,15 +324,13 @@ namespace UnityEngine
 		internal override Component CloneComponent() => throw new InvalidOperationException();
 	}
 
-	public class YieldInstruction { }
-
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal float m_seconds;
 		public WaitForSeconds(float seconds) { m_seconds = seconds; }
 	}
 
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal MonoBehaviour m_owner;
 		internal Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
@@ -377,13 +354,12 @@ namespace UnityEngine
 				if (m_destroyed || !m_go.activeInHierarchy)
 					return;
 			}
-			if (enabled)
-				SendMessageNow("OnEnable");
+			SendMessageNow("OnEnable");
 		}
 
 		internal void OnDestroyed(bool active)
 		{
-			if (active && m_awoken && enabled)
+			if (active && m_awoken)
 				SendMessageNow("OnDisable");
 			if (m_awoken)
 				SendMessageNow("OnDestroy");
@@ -427,7 +403,7 @@ namespace UnityEngine
 			for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 			{
 				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (m.Name == method && !m.IsGenericMethodDefinition && m.GetParameters().Length <= (method == "OnApplicationFocus" || method == "OnApplicationPause" ? 1 : 0))
+					if (m.Name == method && !m.IsGenericMethodDefinition && m.GetParameters().Length <= (method == "OnApplicationFocus" ? 1 : 0))
 					{
 						mi = m;
 						break;

@@ -32,13 +32,7 @@ namespace UnityEngine
 			}
 			bounds = new Bounds((min + max) * 0.5f, max - min);
 		}
-		public void RecalculateNormals()
-		{
-			Vector3[] n = new Vector3[m_vertices.Length];
-			for (int i = 0; i < n.Length; i++)
-				n[i] = new Vector3(0f, 0f, -1f);
-			normals = n;
-		}
+		public void RecalculateNormals() { }
 	}
 
 	public sealed class MeshFilter : Component
@@ -106,12 +100,10 @@ namespace UnityEngine
 		{
 			shader = source.shader;
 			mainTexture = source.mainTexture;
-			color = source.color;
 			name = source.name;
 		}
 		internal Shader shader { get; set; }
 		public Texture mainTexture { get; set; }
-		public Color color { get; set; } = Color.white;
 	}
 
 	public sealed class Shader : Object
@@ -129,8 +121,8 @@ namespace UnityEngine
 	public class Texture : Object
 	{
 		internal int m_width, m_height;
-		public virtual int width { get => m_width; set => m_width = value; }
-		public virtual int height { get => m_height; set => m_height = value; }
+		public int width => m_width;
+		public int height => m_height;
 		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Repeat;
 	}
@@ -235,15 +227,10 @@ namespace UnityEngine
 		{
 			m_width = width;
 			m_height = height;
-			this.depth = depth;
-			this.format = format;
 		}
-		public int depth { get; set; }
-		public RenderTextureFormat format { get; set; }
 		public bool isPowerOfTwo { get; set; }
-		public bool Create() { m_created = true; return true; }
-		public void Release() { m_created = false; }
-		bool m_created;
+		public bool Create() => true;
+		public void Release() { }
 	}
 
 	public sealed class Sprite : Object
@@ -286,16 +273,8 @@ namespace UnityEngine
 
 	public sealed class Font : Object
 	{
-		public const int DefaultSize = 64;
-		Material m_material;
-		public Font() { }
-		public Font(string name) { this.name = name; }
-		public Material material
-		{
-			get => m_material ?? (m_material = new Material(Shader.Find("GUI/Text Shader")));
-			set => m_material = value;
-		}
-		public int fontSize => DefaultSize;
+		internal const int DefaultSize = 64;
+		public Material material { get; } = new Material(Shader.Find("GUI/Text Shader"));
 		// Fixed metrics: every glyph advances half the line height.
 		internal static float Advance(char c) => c > 10000 ? 1f : 0.5f;
 	}
@@ -304,7 +283,6 @@ namespace UnityEngine
 	{
 		public string text { get; set; } = "";
 		public Font font { get; set; }
-		public int fontSize { get; set; }
 		public TextAnchor anchor { get; set; } = TextAnchor.UpperLeft;
 		public TextAlignment alignment { get; set; } = TextAlignment.Left;
 		public float characterSize { get; set; } = 1f;
@@ -313,11 +291,7 @@ namespace UnityEngine
 		public FontStyle fontStyle { get; set; }
 		public bool richText { get; set; } = true;
 
-		internal override void OnAdded()
-		{
-			if (GetComponent<MeshRenderer>() == null)
-				gameObject.AddComponent<MeshRenderer>();
-		}
+		internal override void OnAdded() => gameObject.AddComponent<MeshRenderer>();
 
 		internal Bounds LocalBounds()
 		{
@@ -326,7 +300,7 @@ namespace UnityEngine
 				s = System.Text.RegularExpressions.Regex.Replace(s, "</?(b|i|size|color|material|quad)(=[^>]*)?>", "");
 			if (s.Length == 0)
 				return new Bounds();
-			float line = characterSize * 0.1f * (fontSize > 0 ? fontSize : Font.DefaultSize);
+			float line = characterSize * 0.1f * Font.DefaultSize;
 			string[] lines = s.Split('\n');
 			float w = 0f;
 			foreach (string l in lines)
@@ -353,8 +327,7 @@ namespace UnityEngine
 			public Vector3 position { get; set; }
 			public Vector3 velocity { get; set; }
 			public float rotation { get; set; }
-			public float startSize { get; set; }
-			public float size { get => startSize; set => startSize = value; }
+			public float size { get; set; }
 			public Color32 color { get; set; }
 			public float startLifetime { get; set; }
 			public float lifetime { get; set; }
@@ -362,8 +335,8 @@ namespace UnityEngine
 
 		public bool enableEmission { get; set; } = true;
 		public int maxParticles { get; set; } = 1000;
-		public float startLifetime { get; set; } = 5f;
-		public float startSize { get; set; } = 1f;
+		public float startLifetime { get; } = 5f;
+		public float startSize { get; } = 1f;
 		public int particleCount => m_particles.Count;
 
 		internal override void OnAdded()
@@ -393,7 +366,7 @@ namespace UnityEngine
 		internal static void SimulateAll(float dt)
 		{
 			s_all.RemoveAll(p => p.m_destroyed);
-			foreach (ParticleSystem ps in s_all.ToArray())
+			foreach (ParticleSystem ps in s_all)
 				if (ps.m_go.activeInHierarchy)
 					ps.Simulate(dt);
 		}

@@ -9,12 +9,9 @@ namespace UnityEngine
 {
 	public class TextAsset : Object
 	{
-		byte[] m_bytes = new byte[0];
-		public TextAsset() { }
-		public TextAsset(string text) { m_bytes = Encoding.UTF8.GetBytes(text ?? ""); }
+		byte[] m_bytes;
 		internal TextAsset(byte[] bytes) { m_bytes = bytes; }
 		public string text => Encoding.UTF8.GetString(m_bytes);
-		public byte[] bytes => (byte[])m_bytes.Clone();
 		public override string ToString() => text;
 	}
 
@@ -56,7 +53,7 @@ namespace UnityEngine
 		public static Object Load(string path) => Load(path, typeof(Object));
 		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 
-		public static Object Load(string path, Type type)
+		static Object Load(string path, Type type)
 		{
 			if (s_cache.TryGetValue((path, type), out Object cached) && cached != null)
 				return cached;
