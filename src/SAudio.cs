@@ -57,10 +57,6 @@ public class SAudio : SSingletonMono<SAudio>
 
 	private void Update()
 	{
-		// Nothing runs before the game can start
-		if (!SteamManager.Initialized && !G.m_skipSteam)
-			return;
-
 		for (int i = m_soundSources.Count - 1; i >= 0; i--)
 		{
 			// Sources destroyed by CSound.Stop or KillAllSounds compare equal to null

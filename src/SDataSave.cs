@@ -287,7 +287,14 @@ public class SDataSave : SSingleton<SDataSave>
 		yield return null;
 	}
 
-	protected override void OnInit() { foreach (FieldInfo f in typeof(GVars).GetFields()) if (f.Name != "m_difficulty") dicoVarsDefaultValues[f.Name] = f.GetValue(null); }
+	protected override void OnInit()
+	{
+		foreach(FieldInfo f in typeof(GVars).GetFields())
+		{
+			if (f.Name != "m_difficulty")
+				dicoVarsDefaultValues[f.Name] = f.GetValue(null);
+		}
+	}
 
 	/// <summary>
 	/// Resolves each type named in the var data and throws SerializationException when it is

@@ -781,8 +781,7 @@ public class SDrawWorld : SSingleton<SDrawWorld> {
 					1,
 					SResources.m_spElectricityLed.Sprite,
 					Color.white,
-					0,
-					isLighted: false);
+					0);
 			}
 		}
 		return offset;

@@ -18,7 +18,6 @@ public class SScreenSave : SSingletonScreen<SScreenSave>
 	}
 
 	public const int LinesNb = 7;
-	private static readonly char[] InvalidChars = ("\\/:*?\"<>|\r\n\t" + new string(Path.GetInvalidFileNameChars())).ToCharArray();
 
 	public CGuiPanel m_btPanel = new CGuiPanel { m_width = 1200, m_height = 960 };
 	public CGuiText m_txtEmpty = new CGuiText { m_y = 100, m_textSize = 30, m_textColor = GColors.Enum.BlueLight, m_textId = "SAVE_NONE" };
@@ -33,7 +32,6 @@ public class SScreenSave : SSingletonScreen<SScreenSave>
 	private int m_page = 0;
 	private bool m_isSaveMode = false;
 	private FileInfo m_fileToDelete;
-	private string m_nameToSave;
 
 	/// <summary>
 	/// Without saveMode only loading and deleting are offered.
@@ -121,16 +119,11 @@ public class SScreenSave : SSingletonScreen<SScreenSave>
 
 		if (m_isSaveMode)
 		{
-			string name = GetInputName();
+			string name = m_input.m_text;
 			m_btSave.SetLocked(name == string.Empty);
-			if (name != string.Empty && (m_btSave.IsClicked() || m_input.IsInputEnter()))
-			{
-				m_nameToSave = name;
-				if (File.Exists(Application.persistentDataPath + "/" + name + ".save"))
-					SSingletonScreen<SScreenPopup>.Inst.Show(OnOverwriteAnswer, "SAVE_OVERWRITE", "COMMON_YES", "COMMON_NO", false, name);
-				else
-					Save();
-			}
+			// SaveGame closes this screen and the pause
+			if (name != string.Empty && (m_btSave.IsClicked() || m_input.IsInputEnter()) && SSingleton<SGame>.Inst.CheckSave())
+				SSingleton<SGame>.Inst.SaveGame(name);
 			// The input draws only its text, through the immediate-mode GUI
 			if (SSingletonMono<SMain>.Inst.m_spriteInput != null)
 				CMeshSprite.DrawGuiSpliced(this, false, m_input.GetRect(), SSingletonMono<SMain>.Inst.m_spriteInput, GetColorAlphaModified(Color.white));
@@ -167,29 +160,6 @@ public class SScreenSave : SSingletonScreen<SScreenSave>
 		m_btNext.SetLocked(m_page == pagesNb - 1);
 		m_input.SetVisible(m_isSaveMode);
 		m_btSave.SetVisible(m_isSaveMode);
-	}
-
-	// The typed name without the characters a file name cannot hold
-	private string GetInputName()
-	{
-		string name = m_input.m_text;
-		int i;
-		while ((i = name.IndexOfAny(InvalidChars)) >= 0)
-			name = name.Remove(i, 1);
-		return name.Trim();
-	}
-
-	private void Save()
-	{
-		// SaveGame closes this screen and the pause
-		if (SSingleton<SGame>.Inst.CheckSave())
-			SSingleton<SGame>.Inst.SaveGame(m_nameToSave);
-	}
-
-	private void OnOverwriteAnswer(int button)
-	{
-		if (button == 0)
-			Save();
 	}
 
 	private void OnDeleteAnswer(int button)

@@ -1,12 +1,10 @@
 /// <summary>
-/// Plain singleton: Inst is created on first use; InitBase runs OnInit and marks the instance as anchored
-/// (initialised). Updates are always called explicitly by SMain.
+/// Plain singleton: Inst is created on first use; InitBase runs OnInit. Updates are always called explicitly by SMain.
 /// No public instance field here: GVars is saved by reflection over its public fields.
 /// </summary>
 public class SSingleton<T> where T : SSingleton<T>, new()
 {
 	private static T					m_inst			= null;
-	private static bool					m_anchored		= false;
 
 	public static T Inst
 	{
@@ -20,16 +18,10 @@ public class SSingleton<T> where T : SSingleton<T>, new()
 		}
 	}
 
-	public static bool IsAnchored
-	{
-		get { return m_anchored; }
-	}
-
 	//================================================================================
 	//================================================================================
 	public void InitBase()
 	{
-		m_anchored						= true;
 		OnInit();
 	}
 

@@ -121,6 +121,23 @@ public class SWorld : SSingleton<SWorld>
 		Vector2 lMax = new Vector2(Mathf.Clamp(G.m_camMax.x + m_lightMargin, 1, G.m_gs.x - 1), Mathf.Clamp(G.m_camMax.y + m_lightMargin, 1, G.m_gs.y - 1));
 		dll.ProcessLightingSquare(lMin, lMax);
 
+		// A flashlight in the bar lights the cells within its range of the player, fading with distance.
+		CItem_Device flashLight = G.m_player != null ? SItems.Inst.GetBestOfGroupInBar("FlashLight") : null;
+		if (flashLight != null)
+		{
+			float range = flashLight.m_customValue;
+			Vector2 c = G.m_player.PosCenter;
+			for (int x = Math.Max(0, (int)(c.x - range)); x <= Math.Min(G.m_gs.x - 1, (int)(c.x + range)); x++)
+			{
+				for (int y = Math.Max(0, (int)(c.y - range)); y <= Math.Min(G.m_gs.y - 1, (int)(c.y + range)); y++)
+				{
+					float light = 255 * (1 - (new Vector2(x + 0.5f, y + 0.5f) - c).magnitude / range);
+					if (light > Grid[x, y].m_light)
+						Grid[x, y].m_light = (byte)light;
+				}
+			}
+		}
+
 		// Wetness shown on grass eases toward the water of the visible cells.
 		int xMin = Math.Max(0, (int)Math.Floor(G.m_camMin.x) - 1), xMax = Math.Min(G.m_gs.x - 1, (int)Math.Floor(G.m_camMax.x) + 2);
 		int yMin = Math.Max(0, (int)Math.Floor(G.m_camMin.y) - 1), yMax = Math.Min(G.m_gs.y - 1, (int)Math.Floor(G.m_camMax.y) + 2);

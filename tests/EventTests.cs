@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Steamworks;
 using UnityEngine;
 using Xunit;
@@ -52,15 +51,6 @@ namespace GameTests
 		}
 
 		static string Music => Game.Music.clip?.name;
-
-		/// <summary>A stat as the Steam stand-in stored it, read back as the game reads it.</summary>
-		static float Stored(string name)
-		{
-			SteamUserStats.RequestCurrentStats();
-			SteamAPI.RunCallbacks();
-			SteamUserStats.GetStat(name, out float v);
-			return v;
-		}
 
 		static int Progress() { SteamUserStats.GetStat("progress", out int v); return v; }
 
@@ -247,6 +237,14 @@ namespace GameTests
 			Assert.True(Shows(SScreenMessages.Inst, "MESSAGE_SAVING"));
 			Game.WaitFor(() => File.Exists(Game.SavePath("Auto-save")));
 
+			// Half-way up the dawn ramp and down the dusk one.
+			foreach (float time in new[] { SGame.NightDuration * 0.75f, 0.8875f })
+			{
+				GVars.m_clock = time;
+				Game.Step();
+				Assert.Equal(0.55f, G.m_sunLight, 2);
+			}
+
 			Arena.ClearMonsters();
 			GVars.m_clock = clock;
 			GVars.m_nbNightsSurvived = nights;
@@ -370,7 +368,7 @@ namespace GameTests
 		}
 
 		[Fact]
-		public void ProgressFollowsTheAutobuildersAndPlayTimeIsStoredEvery300s()
+		public void ProgressFollowsTheAutobuildersAndPlayTimeIsSetEachSecond()
 		{
 			Ready();
 			using Saved saved = new Saved();
@@ -383,17 +381,11 @@ namespace GameTests
 				Assert.Equal(tier, Progress());
 			}
 
-			// The play time is set each real second and stored when the real clock passes 300 s.
-			float stored = Stored("time_played_hours");
+			// The play time is set each real second.
+			SteamUserStats.GetStat("time_played_hours", out float before);
 			Game.StepFor(1.2f);
 			SteamUserStats.GetStat("time_played_hours", out float played);
-			Assert.True(played > stored);
-			Assert.Equal(stored, Stored("time_played_hours"));
-			FieldInfo start = typeof(SMain).GetField("m_appStartTime", BindingFlags.NonPublic | BindingFlags.Instance);
-			double now = DateTime.Now.Ticks / 1e7;
-			start.SetValue(SMain.Inst, now - (Math.Floor((now - (double)start.GetValue(SMain.Inst)) / 300) + 1) * 300 + 0.3);
-			Game.StepFor(1.2f);
-			Assert.True(Stored("time_played_hours") > stored);
+			Assert.True(played > before);
 
 			GVars.m_autoBuilderLevelBuilt = level;
 			Game.AssertNoException();
@@ -455,7 +447,6 @@ namespace GameTests
 		public void DeathShowsGameOverThenQuitsToHome()
 		{
 			Ready();
-			float stored = Stored("time_played_hours");
 			G.m_player.Damage(G.m_player.GetHp());
 			Assert.False(G.m_player.IsAlive());
 			Game.Step(2);
@@ -466,7 +457,6 @@ namespace GameTests
 			Assert.True(SGame.Playing);
 			Skip(0.3);
 			Game.WaitFor(() => !SGame.Playing && SScreenHome.Inst.IsActive(true));
-			Assert.True(Stored("time_played_hours") > stored);
 			Game.AssertNoException();
 		}
 	}

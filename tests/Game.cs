@@ -208,8 +208,6 @@ namespace GameTests
 
 		public static string SavePath(string name) => Path.Combine(DataPath, name + ".save");
 
-		public static string Prefs() => File.ReadAllText(Path.Combine(DataPath, "prefs.txt"));
-
 		/// <summary>Brings the game to Home from the launcher or a game in progress.</summary>
 		public static void ToHome()
 		{

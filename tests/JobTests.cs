@@ -133,14 +133,16 @@ namespace GameTests
 			using (var site = new Site())
 			{
 				// With the tool in the bar, a dirt cell beside the player wears down and breaks,
-				// and its drop flies to the player.
+				// and its drop flies to the player; the backwall behind it stays.
 				SItems.Inst.AddToInventory(GItems.miniaturizorMK1);
+				site.Set(1, -1, GItems.backwall, true);
 				Vector2 dirt = Jobs.Center(site[1, -1]);
 				int nbDirt = Jobs.Nb(GItems.dirt);
 				Game.Hold(1, 10, dirt);
 				Assert.InRange(site.Cell(1, -1).m_contentHP, 1, GItems.dirt.m_hpMax - 1);
 				Game.Hold(1, 30, dirt);
 				Assert.Null(site.Cell(1, -1).GetContent());
+				Assert.NotNull(site.Cell(1, -1).GetBackwall());
 				Game.WaitFor(() => Jobs.Nb(GItems.dirt) == nbDirt + 1, 5);
 				Assert.DoesNotContain(G.m_pickups, x => x.m_item == GItems.dirt);
 
@@ -149,13 +151,14 @@ namespace GameTests
 				Assert.Equal(GItems.granit.m_hpMax, site.Cell(1, -1).m_contentHP);
 				Assert.Contains(SLoc.GetText("MESSAGE_CANNOT_DIG"), Jobs.Messages());
 
-				// A backwall goes after half a second, once the cell is empty.
+				// The backwall goes after half a second, once the cell is empty, and is given back.
 				site.Set(1, -1, null);
-				site.Set(1, -1, GItems.backwall, true);
+				int nbBackwall = Jobs.Nb(GItems.backwall);
 				Game.Hold(1, 20, dirt);
 				Assert.NotNull(site.Cell(1, -1).GetBackwall());
 				Game.Hold(1, 40, dirt);
 				Assert.Null(site.Cell(1, -1).GetBackwall());
+				Game.WaitFor(() => Jobs.Nb(GItems.backwall) == nbBackwall + 1, 5);
 			}
 			Game.AssertNoException();
 		}
@@ -274,9 +277,17 @@ namespace GameTests
 				Game.Click(inv.m_btOpenInventory);
 				Assert.False(inv.IsOpen());
 
-				// Number keys, the last selection key and the wheel.
+				// A new stack goes to the bar, in inventory order; more of an item joins its stack.
+				Array.Clear(G.m_itemsBarStacks, 0, G.m_itemsBarStacks.Length);
 				SItems.Inst.AddToInventory(GItems.flashLight);
-				SItems.Inst.AddToInventory(GItems.potionHp, 3);
+				CStack potions = SItems.Inst.AddToInventory(GItems.potionHp, 3);
+				int nb = potions.m_nb;
+				Assert.Same(potions, SItems.Inst.AddToInventory(GItems.potionHp, 2));
+				Assert.Equal(nb + 2, potions.m_nb);
+				Assert.True(SItems.Inst.IsItemInBar(GItems.potionHp));
+				Assert.Equal(G.m_inventoryItems.OrderBy(s => s.m_item.m_inventoryPos).ToList(), G.m_inventoryItems);
+
+				// Number keys, the last selection key and the wheel.
 				Game.Select(GItems.flashLight);
 				Game.Select(GItems.potionHp);
 				Game.Press(KeyCode.X);
@@ -306,6 +317,19 @@ namespace GameTests
 				Assert.Null(G.m_itemsBarStacks[16]);
 				Game.Press(KeyCode.I);
 				Assert.False(inv.IsOpen());
+
+				// A removal is all or nothing; an emptied stack stays unless asked to go, and then
+				// leaves the bar and the selection. A full bar takes no more.
+				Game.Select(GItems.potionHp);
+				Assert.False(SItems.Inst.RemoveFromInventory(GItems.potionHp, potions.m_nb + 1));
+				Assert.True(SItems.Inst.RemoveFromInventory(GItems.potionHp, potions.m_nb));
+				Assert.Same(potions, SItems.Inst.GetStack(GItems.potionHp));
+				Assert.True(SItems.Inst.RemoveFromInventory(GItems.potionHp, 0, true));
+				Assert.Equal(-1, SItems.Inst.GetItemBarSlot(potions));
+				Assert.Null(G.m_itemSelected);
+				for (int free = G.m_itemsBarStacks.Count(s => s == null); free > 0; free--)
+					Assert.True(SItems.Inst.AddItemToBarIFP(new CStack(GItems.wood)));
+				Assert.False(SItems.Inst.AddItemToBarIFP(new CStack(GItems.wood)));
 			}
 			Game.AssertNoException();
 		}

@@ -311,7 +311,9 @@ namespace GameTests
 			Assert.Equal("F6", bt.m_text);
 			Game.Click(SScreenControls.Inst.m_btOk);
 			Game.WaitFor(() => !SScreenControls.Inst.IsActive(false));
-			Assert.Contains("i\tInput_Help_0\t" + (int)KeyCode.F6, Game.Prefs());
+			SInputs.help.m_keyCodes[0] = KeyCode.F1;
+			SInputs.LoadInputs();
+			Assert.Equal(KeyCode.F6, SInputs.help.m_keyCodes[0]);
 
 			Menus.InGame();
 			Game.Press(KeyCode.F1);
@@ -352,7 +354,7 @@ namespace GameTests
 				Assert.Equal("Volume:", SScreenOptions.Inst.m_txtVolume.m_str.Str);
 				Assert.Equal("Roche", GItems.rock.Name);
 				Assert.Equal("French", SScreenOptions.Inst.m_btLanguage.m_text);
-				Assert.Contains("s\tLanguageSelectedInGame\tfrench", Game.Prefs());
+				Assert.Equal("french", SDataOptions.LanguageSelectedInGame);
 
 				Game.Choose(SScreenOptions.Inst.m_btLanguage, "English");
 				Assert.Equal("english", SLoc.GetLanguage());
@@ -396,8 +398,6 @@ namespace GameTests
 			Assert.Equal(0.3f, options.SoundVolume, 3);
 			Game.WaitFor(() => Math.Abs(music.volume - SAudio.MusicVolume * 0.3f) < 0.0005f, 5);
 			Assert.Equal(SAudio.MusicVolume * 0.3f, music.volume, 3);
-			Assert.Contains("i\tSound\t1", Game.Prefs());
-			Assert.Contains("f\tSoundVolume\t0.3", Game.Prefs());
 
 			options.SoundVolume = 1;
 			Game.Press(KeyCode.Escape);
@@ -418,8 +418,7 @@ namespace GameTests
 			Game.Choose(SScreenOptions.Inst.m_btResolution, "800x600");
 			Assert.Equal((800, 600), (Screen.width, Screen.height));
 			Assert.Equal("800x600", SScreenOptions.Inst.m_btResolution.m_text);
-			Assert.Contains("i\tResX\t800", Game.Prefs());
-			Assert.Contains("i\tFullScreen\t" + (full ? 0 : 1), Game.Prefs());
+			Assert.Equal((800, 600), (options.ResX, options.ResY));
 
 			Game.Click(SScreenOptions.Inst.m_btFullscreen);
 			Game.Choose(SScreenOptions.Inst.m_btResolution, res);

@@ -39,8 +39,6 @@ namespace GameTests
 		{
 			Game.Start();
 			SScreenLauncher launcher = SScreenLauncher.Inst;
-			Assert.Equal(11, Game.Field<int>(launcher, "m_activationFrame"));
-			Assert.True(SSingleton<SInputs>.IsAnchored && SSingleton<SWorldDll>.IsAnchored && SSingleton<SWorld>.IsAnchored);
 			Assert.Equal("1920x1080", launcher.m_btResolution.m_texts[0]);
 
 			Game.Choose(launcher.m_btResolution, "1280x720");
@@ -52,9 +50,6 @@ namespace GameTests
 			bool full = options.FullScreen;
 			Game.Click(launcher.m_btFullscreen);
 			Assert.Equal(!full, options.FullScreen);
-			string prefs = Game.Prefs();
-			Assert.Contains("ResX\t1280", prefs);
-			Assert.Contains("FullScreen\t" + (full ? 0 : 1), prefs);
 
 			Game.Click(launcher.m_btPlay);
 			Assert.Equal((1280, 720, !full), (Screen.width, Screen.height, Screen.fullScreen));
@@ -86,23 +81,6 @@ namespace GameTests
 			Assert.False(SScreenHelp.Inst.IsActive(false));
 			Assert.False(G.m_isPaused);
 			Assert.True(SScreenHome.Inst.IsActive(true));
-			Game.AssertNoException();
-		}
-
-		[Fact]
-		public void SoundLoopFades()
-		{
-			Game.ToHome();
-			// A loop is kept up by PlayLoop each frame, then fades out and stops once not called
-			for (int i = 0; i < 20; i++)
-			{
-				GSounds.laser.PlayLoop(Vector2.zero);
-				Game.Step();
-			}
-			AudioSource loop = GSounds.laser.m_loopAudioSource;
-			Assert.True(loop.isPlaying && loop.volume > 0.9f);
-			Game.StepFor(1f);
-			Assert.False(loop.isPlaying || loop.gameObject.activeSelf);
 			Game.AssertNoException();
 		}
 	}

@@ -169,7 +169,7 @@ namespace GameTests
 		}
 
 		[Fact]
-		public void ATurretPlacedNearThePlayerFiresAtAMonster()
+		public void ATurretPlacedNearThePlayerTurnsToAndHitsAMonsterOnItsLowerLeft()
 		{
 			using (Arena a = new Arena())
 			{
@@ -182,11 +182,34 @@ namespace GameTests
 				Game.Step(15);
 				CUnitDefense turret = G.m_units.OfType<CUnitDefense>().Single(d => d.PosCell == cell);
 
-				CUnitMonster m = Arena.Spawn(GUnits.dweller2, new Vector2(a.X0 + 7.5f, a.Y0));
+				// The hound stands on the floor, its centre a little below the barrel.
+				CUnitMonster m = Arena.Spawn(GUnits.hound1, new Vector2(a.X0 - 2.5f, a.Y0));
 				float hp = m.GetHp();
-				Arena.StepUntil(() => G.m_bullets.Any(b => b.m_attacker == turret), 120);
-				Arena.StepUntil(() => m.GetHp() < hp, 60);
+				Arena.StepUntil(() => m.GetHp() < hp, 120);
+				Assert.InRange(turret.GetAngleRad() * Mathf.Rad2Deg, -180, -160);
 				SSingleton<SItems>.Inst.RemoveFromInventory(GItems.turret360, 0, true);
+			}
+		}
+
+		[Fact]
+		public void AFlashlightInTheBarLightsTheDarkRoomAroundThePlayer()
+		{
+			using (Arena a = new Arena())
+			{
+				// A closed room at night: with backwalls, no cell inside sees the sky.
+				for (int x = a.X0 - 16; x <= a.X0 + 16; x++)
+					for (int y = a.Y0; y < a.Y0 + 10; y++)
+						SWorld.Inst.SetContent(x, y, GItems.backwall, true);
+				GVars.m_clock = 0;
+				int2 p = Arena.Player.PosCell;
+				Game.Step(30);
+				Assert.Equal((0, 0), (SWorld.Grid[p.x, p.y].m_light, SWorld.Grid[p.x, p.y + 2].m_light));
+
+				SSingleton<SItems>.Inst.AddToInventory(GItems.flashLight);
+				Game.Select(GItems.flashLight);
+				Game.Step();
+				Assert.True(SWorld.Grid[p.x, p.y].m_light > SWorld.Grid[p.x, p.y + 2].m_light && SWorld.Grid[p.x, p.y + 2].m_light > 100);
+				SSingleton<SItems>.Inst.RemoveFromInventory(GItems.flashLight, 1, true);
 			}
 		}
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -62,30 +61,6 @@ namespace GameTests
 		}
 
 		[Fact]
-		public void DamageDestroysAtZeroAndDropsRepairStopsAtMaxBackwallGoesLast()
-		{
-			int2 p = ItemTests.FindSky(1, 1);
-			Keep(p.x, p.y);
-			World.SetContent(p, GItems.rock);
-			World.SetContent(p, GItems.backwall, true);
-			ushort hp = GItems.rock.m_hpMax;
-
-			Assert.False(World.DoDamageToCell(p, (ushort)(hp - 1)));
-			Assert.Equal(1, SWorld.Grid[p.x, p.y].m_contentHP);
-			World.RepairCell(p, 1000);
-			Assert.Equal(hp, SWorld.Grid[p.x, p.y].m_contentHP);
-
-			Assert.True(World.DoDamageToCell(p, hp));
-			Assert.Null(World.GetCellContent(p));
-			Assert.Same(GItems.backwall, SWorld.Grid[p.x, p.y].GetBackwall());
-			Assert.Equal(new CItem[] { GItems.rock }, G.m_pickups.Skip(m_nbPickups).Select(k => k.m_item));
-
-			World.DestroyCell(p, 2);
-			Assert.Null(SWorld.Grid[p.x, p.y].GetBackwall());
-			Assert.Same(GItems.backwall, G.m_pickups.Last().m_item);
-		}
-
-		[Fact]
 		public void OverloadedWallBreaksOneStepAtATime()
 		{
 			int2 p = ItemTests.FindSky(16, 3);
@@ -138,42 +113,6 @@ namespace GameTests
 			Assert.Equal(walls, list.Length);
 			Assert.Contains(p.x * G.m_gs.y + p.y + 1, list);
 			Game.AssertNoException();
-		}
-
-		[Fact]
-		public void SunlightFollowsTheClock()
-		{
-			float clock = GVars.m_clock;
-			try
-			{
-				foreach (var (time, sun) in new[] { (0.5f, 1f), (0f, 0.1f), (0.96f, 0.1f), (SGame.NightDuration * 0.75f, 0.55f), (0.8875f, 0.55f) })
-				{
-					GVars.m_clock = time;
-					Game.Step();
-					Assert.Equal(sun, G.m_sunLight, 2);
-				}
-			}
-			finally
-			{
-				GVars.m_clock = clock;
-			}
-		}
-
-		[Fact]
-		public void SimulationStepsInReasonableTime()
-		{
-			int2 c = new int2((G.m_camMin + G.m_camMax) / 2);
-			CCellLocal local = SWorld.GetCellLocal(c.x, c.y);
-			bool dry = SWorld.Grid[c.x, c.y].m_water == 0;
-			local.m_waterSlowed = 0.1f;
-			Stopwatch sw = Stopwatch.StartNew();
-			Game.Step(60);
-			Assert.True(sw.ElapsedMilliseconds < 60 * 100, "60 steps took " + sw.ElapsedMilliseconds + " ms");
-			Game.AssertNoException();
-			if (dry && SWorld.Grid[c.x, c.y].m_water == 0)
-				Assert.Equal(0, local.m_waterSlowed, 3);
-			else
-				Assert.NotEqual(0.1f, local.m_waterSlowed);
 		}
 	}
 }

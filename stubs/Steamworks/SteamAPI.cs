@@ -10,10 +10,5 @@ namespace Steamworks
 		{
 			return ClientSignedIn;
 		}
-
-		public static void RunCallbacks()
-		{
-			SteamUserStats.DispatchIfReceived();
-		}
 	}
 }
