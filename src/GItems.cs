@@ -134,16 +134,16 @@ public class GItems
 	//====================================================================
 	// Defenses (items_defenses, unit tile 10 further): id, tile, icon, hpMax, colour, detection range, angle min, max, attack, unit tile
 	// Attack: range, damage (< 0 repairs), nbAttacks, cooldown, knockback own, knockback target, bullet, sound
-	public static CItem_Defense turret360 = new CItem_Defense(2300, T(0), null, 100, 0x999999, 8, -180, 180, new CAttackDesc(7, 6, 1, 0.6f, 0, 1, GBullets.turret360, GSounds.defense), T(10));
+	public static CItem_Defense turret360 = new CItem_Defense(2300, T(0), null, 100, 0x999999, 8, float.MinValue, float.MaxValue, new CAttackDesc(7, 6, 1, 0.6f, 0, 1, GBullets.turret360, GSounds.defense), T(10));
 	public static CItem_Defense turretGatling = new CItem_Defense(2310, T(1), null, 200, 0x999999, 10, -30, 210, new CAttackDesc(9, 5, 5, 1.2f, 0, 0.5f, GBullets.turretGatling, GSounds.defense), T(11));
 	public static CItem_Defense turretHeavy = new CItem_Defense(2320, T(2), null, 350, 0x808080, 12, -20, 200, new CAttackDesc(11, 30, 1, 1.5f, 0, 3, GBullets.turretHeavy, GSounds.rocketFire), T(12));
-	public static CItem_Defense turretLaser = new CItem_Defense(2330, T(3), null, 300, 0xC04040, 14, -180, 180, new CAttackDesc(13, 15, 1, 0.2f, 0, 0, GBullets.turretLaser, GSounds.laser), T(13)) { m_electricValue = -2 };
-	public static CItem_Defense turretParticles = new CItem_Defense(2340, T(4), null, 600, 0x8040C0, 16, -180, 180, new CAttackDesc(15, 40, 3, 1, 0, 2, GBullets.turretParticles, GSounds.plasmaSnipe), T(14)) { m_electricValue = -3 };
-	public static CItem_Defense turretReparator = new CItem_Defense(2350, T(5), null, 100, 0x40C040, 5, -180, 180, new CAttackDesc(4, -5, 1, 0.5f), T(15));
-	public static CItem_Defense turretReparatorMK2 = new CItem_Defense(2360, T(6), null, 250, 0x40E060, 7, -180, 180, new CAttackDesc(6, -15, 1, 0.4f), T(16));
-	public static CItem_Defense turretMine = new CItem_Defense(2370, T(7), null, 40, 0x606060, 2, -180, 180, new CAttackDesc(2.5f, 60, 1, 0.1f, 0, 6, null, GSounds.mine), T(17)) { m_displayRangeOnCells = true };
+	public static CItem_Defense turretLaser = new CItem_Defense(2330, T(3), null, 300, 0xC04040, 14, float.MinValue, float.MaxValue, new CAttackDesc(13, 15, 1, 0.2f, 0, 0, GBullets.turretLaser, GSounds.laser), T(13)) { m_electricValue = -2 };
+	public static CItem_Defense turretParticles = new CItem_Defense(2340, T(4), null, 600, 0x8040C0, 16, float.MinValue, float.MaxValue, new CAttackDesc(15, 40, 3, 1, 0, 2, GBullets.turretParticles, GSounds.plasmaSnipe), T(14)) { m_electricValue = -3 };
+	public static CItem_Defense turretReparator = new CItem_Defense(2350, T(5), null, 100, 0x40C040, 5, float.MinValue, float.MaxValue, new CAttackDesc(4, -5, 1, 0.5f), T(15));
+	public static CItem_Defense turretReparatorMK2 = new CItem_Defense(2360, T(6), null, 250, 0x40E060, 7, float.MinValue, float.MaxValue, new CAttackDesc(6, -15, 1, 0.4f), T(16));
+	public static CItem_Defense turretMine = new CItem_Defense(2370, T(7), null, 40, 0x606060, 2, float.MinValue, float.MaxValue, new CAttackDesc(2.5f, 60, 1, 0.1f, 0, 6, null, GSounds.mine), T(17)) { m_displayRangeOnCells = true };
 	public static CItem_Defense turretCeiling = new CItem_Defense(2380, T(8), null, 250, 0x9060C0, 6, 45, 135, new CAttackDesc(6, 35, 1, 1.5f, 0, 4, null, GSounds.ceilingTurret), T(18));
-	public static CItem_Defense explosive = new CItem_Defense(2390, T(9), null, 60, 0xE04020, 0, -180, 180, new CAttackDesc(5, 300, 1, 0, 0, 10, null, GSounds.rocketExplosion), T(19)) { m_displayRangeOnCells = true, m_isActivable = true };
+	public static CItem_Defense explosive = new CItem_Defense(2390, T(9), null, 60, 0xE04020, 0, float.MinValue, float.MaxValue, new CAttackDesc(5, 300, 1, 0, 0, 10, null, GSounds.rocketExplosion), T(19)) { m_displayRangeOnCells = true, m_isActivable = true };
 
 	//====================================================================
 	// Devices (items_devices): id, tile, icon, group, isPassive, customValue

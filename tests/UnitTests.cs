@@ -169,24 +169,34 @@ namespace GameTests
 		}
 
 		[Fact]
-		public void ATurretPlacedNearThePlayerTurnsToAndHitsAMonsterOnItsLowerLeft()
+		public void ATurretTurnsToAndHitsAMonsterOnItsLowerLeftWhicheverWayThePlayerFaces()
 		{
 			using (Arena a = new Arena())
 			{
-				// Placed from the bar with the left button, as the player does
-				SSingleton<SItems>.Inst.AddToInventory(GItems.turret360);
+				// Placed from the bar with the left button, as the player does: first right of the
+				// player, then left of him at the far end, so that he faces left and the cell is
+				// reversed.
+				SSingleton<SItems>.Inst.AddToInventory(GItems.turret360, 2);
 				Game.Select(GItems.turret360);
-				int2 cell = new int2(a.X0 + 2, a.Y0);
-				Game.Hold(0, 2, Jobs.Center(cell));
-				Assert.Equal(GItems.turret360, SWorld.Grid[cell.x, cell.y].GetContent());
-				Game.Step(15);
-				CUnitDefense turret = G.m_units.OfType<CUnitDefense>().Single(d => d.PosCell == cell);
+				foreach (int x in new[] { a.X0 + 2, a.X0 - 11 })
+				{
+					Arena.ClearMonsters();
+					if (x < a.X0)
+						Arena.Put(new Vector2(a.X0 - 8.5f, a.Y0));
+					int2 cell = new int2(x, a.Y0);
+					Game.Hold(0, 2, Jobs.Center(cell));
+					Assert.Equal(GItems.turret360, SWorld.Grid[cell.x, cell.y].GetContent());
+					Assert.Equal(x < a.X0, SWorld.Grid[cell.x, cell.y].HasFlag(CCell.Flag_IsXReversed));
+					Game.Step(15);
+					CUnitDefense turret = G.m_units.OfType<CUnitDefense>().Single(d => d.PosCell == cell);
 
-				// The hound stands on the floor, its centre a little below the barrel.
-				CUnitMonster m = Arena.Spawn(GUnits.hound1, new Vector2(a.X0 - 2.5f, a.Y0));
-				float hp = m.GetHp();
-				Arena.StepUntil(() => m.GetHp() < hp, 120);
-				Assert.InRange(turret.GetAngleRad() * Mathf.Rad2Deg, -180, -160);
+					// The hound stands on the floor, its centre a little below the barrel.
+					CUnitMonster m = Arena.Spawn(GUnits.hound1, new Vector2(x - 4.5f, a.Y0));
+					float hp = m.GetHp();
+					Arena.StepUntil(() => m.GetHp() < hp, 120);
+					Assert.True(m.PosCenter.x < x);
+					Assert.InRange(Mathf.DeltaAngle(0, turret.GetAngleRad() * Mathf.Rad2Deg), -180, -160);
+				}
 				SSingleton<SItems>.Inst.RemoveFromInventory(GItems.turret360, 0, true);
 			}
 		}
