@@ -190,12 +190,13 @@ namespace GameTests
 					Game.Step(15);
 					CUnitDefense turret = G.m_units.OfType<CUnitDefense>().Single(d => d.PosCell == cell);
 
-					// The hound stands on the floor, its centre a little below the barrel.
+					// The hound stands on the floor, its centre near the barrel's height, a little above or
+					// below it as it jumps.
 					CUnitMonster m = Arena.Spawn(GUnits.hound1, new Vector2(x - 4.5f, a.Y0));
 					float hp = m.GetHp();
 					Arena.StepUntil(() => m.GetHp() < hp, 120);
 					Assert.True(m.PosCenter.x < x);
-					Assert.InRange(Mathf.DeltaAngle(0, turret.GetAngleRad() * Mathf.Rad2Deg), -180, -160);
+					Assert.InRange(Mathf.Abs(Mathf.DeltaAngle(0, turret.GetAngleRad() * Mathf.Rad2Deg)), 160, 180);
 				}
 				SSingleton<SItems>.Inst.RemoveFromInventory(GItems.turret360, 0, true);
 			}
