@@ -120,11 +120,11 @@ public class CBullet
 		// Vector2.zero means no hit.
 		if (hitPos != Vector2.zero)
 		{
-			// Only monster bullets damage terrain, and they damage the cell holding the bullet's
-			// current position.
+			// Only monster bullets damage terrain, and they damage the cell hit, just past the hit
+			// point along the move.
 			if (this.m_attacker is CUnitMonster)
 			{
-				SSingleton<SWorld>.Inst.DoDamageToCell(cellPos, (ushort)this.m_attackDesc.m_damage, 1, false);
+				SSingleton<SWorld>.Inst.DoDamageToCell(new int2(hitPos + (this.m_pos - oldPos).normalized * 0.01f), (ushort)this.m_attackDesc.m_damage, 1, false);
 			}
 			if (G.m_debug && G.m_debugBullets)
 			{
@@ -138,7 +138,8 @@ public class CBullet
 			// travel.
 			float moveAngle = Mathf.Atan2((this.m_pos - oldPos).y, (this.m_pos - oldPos).x) * 57.29578f;
 			SParticles.weapons_Impact.EmitNb(hitPos, 4, true, 10f, 0.4f, moveAngle + 120f, moveAngle + 240f);
-			// Ground stops every bullet, piercing ones included.
+			// Ground stops every bullet, piercing ones included, at the hit point.
+			this.m_pos = hitPos;
 			this.m_deathTime = G.m_simuTime;
 			return true;
 		}

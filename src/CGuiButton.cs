@@ -58,6 +58,7 @@ public class CGuiButton : CGui
 
     protected override void OnInit()
     {
+        m_textSizeModified = m_textSize;
         if (m_textId != string.Empty)
             m_text = SLoc.GetText(m_textId);
         else if (m_text != string.Empty)

@@ -104,7 +104,7 @@ public class CGuiItem : CGui
         bool overAndVisible = m_guiRect.Contains(G.m_mouseGuiPos) && m_visible && !m_screen.IsInputLocked();
         if (overAndVisible && !m_hideTooltip && (m_stack != null && m_stack.m_item != null || m_tooltipCustomName != null))
             SSingletonScreen<SScreenTooltip>.Inst.ShowTooltip(GetRect(), m_tooltipCustomName != null ? m_tooltipCustomName : m_stack.m_item.Name,
-                m_tooltipCustomDesc != null ? m_tooltipCustomDesc : m_stack.m_item.Desc);
+                m_tooltipCustomDesc != null || m_stack == null || m_stack.m_item == null ? m_tooltipCustomDesc : m_stack.m_item.Desc);
         // With m_setFocus false the slot reacts without competing for focus.
         m_isOver = overAndVisible && !m_isLocked && (!m_setFocus || SSingleton<SDisplay>.Inst.AskForFocus(this));
 

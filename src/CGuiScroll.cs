@@ -60,6 +60,7 @@ public class CGuiScroll : CGui
         if (renderTextureSize.x != m_renderTexture.width || renderTextureSize.y != m_renderTexture.height)
         {
             m_renderTexture.Release(); // https://docs.unity3d.com/ScriptReference/RenderTexture.Release.html
+            UnityEngine.Object.Destroy(m_renderTexture);
             m_renderTexture = new RenderTexture(renderTextureSize.x, renderTextureSize.y, 0, RenderTextureFormat.Default);
             m_renderTexture.isPowerOfTwo = false;
             m_renderTexture.wrapMode = TextureWrapMode.Clamp;

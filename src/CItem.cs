@@ -61,9 +61,9 @@ public class CItem
 		//Texture name
 		if( m_tileIcon != null && m_tileIcon.m_sprites == null && m_tileIcon.m_textureName == null )
 			m_tileIcon.m_textureName = "items_icons";
-		else if( m_tile != null )
+		else if( m_tileIcon == null && m_tile != null )
 		{
-			// With no usable icon tile, the icon copies the main tile's cell and texture.
+			// With no icon tile, the icon copies the main tile's cell and texture.
 			m_tileIcon = new CTile( m_tile.m_tileIndex.x, m_tile.m_tileIndex.y, 1, m_tile.m_tileSize.x, m_tile.m_tileSize.y ) { m_textureName = m_tile.m_textureName };
 		}
 		

@@ -12,9 +12,8 @@ public class CItem_Tree : CItem_Plant
                     , int height = 4, int nbNearbyPlantsMax = 0, CTile tileTop = null, CTile tile1 = null, CTile tile2 = null, CTile tileBottom = null)
         : base(id, tile, tileIcon, hpMax, mainColor, CItemCell.Anchor.Special, conditions)
     {
-		// Trees set the nearby-plant limit to 0. No dead tile is passed, so the base keeps it
-		// null.
-		m_nbNearbyPlantsMax = 0;
+		// No dead tile is passed, so the base keeps it null.
+		m_nbNearbyPlantsMax = nbNearbyPlantsMax;
 		// Order is top, two middle parts, bottom. Null parts are skipped in Init.
 		m_tilesAlive = new CTile[] { tileTop, tile1, tile2, tileBottom };
 		m_heightMax = height;

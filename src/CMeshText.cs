@@ -28,10 +28,13 @@ public class CMeshText : CMesh<CMeshText>
 
     public CMeshText Draw(string text, Vector2 pos, float size = 1f, EAnchor center = EAnchor.Center, Color color = new Color(), FontStyle type = FontStyle.Normal, TextAlignment align = TextAlignment.Center, bool richText = false)
     {
-        // Null or empty text draws nothing and returns null, so callers must check before
-        // chaining.
+        // Null or empty text draws nothing (the mesh is not shown this frame) and returns null,
+        // so callers must check before chaining.
         if (text == null || text == string.Empty)
+        {
+            m_lastFrameDisplayed = -1;
             return null;
+        }
         // Each draw this frame takes the next shared sorting order, so later labels sort above
         // earlier ones; the +500 offset places text above meshes using the same counter without
         // it.
@@ -89,7 +92,7 @@ public class CMeshText : CMesh<CMeshText>
                 {
                     // The leading space of the word that starts the new line is trimmed so lines
                     // do not begin with a blank.
-                    string textCached = textWordWrapped + '\n' + textAdd.TrimStart();
+                    string textCached = (textWordWrapped == string.Empty ? string.Empty : textWordWrapped + '\n') + textAdd.TrimStart();
                     m_textMesh.text = textCached;
                     textWordWrapped = textCached;
                 }

@@ -108,13 +108,13 @@ public abstract class CMode
             for (int j = jMin; j < jMax; j += period)
             {
                 Vector2 pos = Vector2.zero;
-                // Up to 100 tries for a start position. The cell checked is always the fixed (i,
-                // j), so if the first try does not match, the last random position is used anyway.
+                // Up to 100 tries for a start position on a suitable cell; if none matches, the last
+                // random position is used anyway.
                 for (int tries = 0; tries < 100; tries++)
                 {
                     // Start lies within 0.4 period of the cell's center offset.
                     pos = new Vector2(i, j) + period * (Vector2.one * 0.5f + UnityEngine.Random.insideUnitCircle * 0.4f);
-                    CItemCell iItem = SWorld.Grid[i, j].GetContent();
+                    CItemCell iItem = SWorld.Grid[Mathf.Min((int)pos.x, G.m_gs.x - 1), (int)pos.y].GetContent();
                     if (itemToReplace == null && iItem != null || (itemToReplace == iItem && itemToReplace == iItem || itemToReplace == CItem.None && iItem == null)) break;
                 }
                 float radius = 1;

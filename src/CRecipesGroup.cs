@@ -15,6 +15,7 @@ public class CRecipesGroup
 			GRecipeGroups.RecipesGroups = new List<CRecipesGroup>();
 
 		GRecipeGroups.RecipesGroups.Add(this);
+		m_groupId = groupId;
 		m_recipes = recipes;
 
 		for (int i = 0; i < recipes.Length; i++)

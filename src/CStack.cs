@@ -25,7 +25,7 @@ public class CStack
 			UnityEngine.Debug.LogError("Error creating a stack list " + (items.Length > 0 && items[0] is CItem ? "(id=" + (items[0] as CItem).m_id + ")" : string.Empty));
 
 		var stacks = new CStack[items.Length / 3];
-		for (int i = 0; i*3 < items.Length; i++)
+		for (int i = 0; i < stacks.Length; i++)
 			stacks[i] = new CStack(items[i*3] as CItem, (int) items[i*3 + 1], Convert.ToSingle(items[i*3 + 2]));
 		return stacks;
 	}

@@ -62,18 +62,18 @@ public class SDataSave : SSingleton<SDataSave>
 		// find save slot
 		if (name == null)
 		{
-			// The '?' wildcard matches exactly one character, so only QuickSaveA/B/C-style names
-			// are counted.
+			// The first free name of QuickSaveA/B/C is taken; the '?' wildcard matches exactly one
+			// character, so only QuickSaveA/B/C-style names are reused after that.
 			FileInfo[] quickSaveFiles = GetFilesByDate("QuickSave?.save");
-			if(quickSaveFiles.Length == 0)
+			if(!File.Exists(Application.persistentDataPath + "/QuickSaveA.save"))
 			{
 				name = "QuickSaveA";
 			}
-			else if(quickSaveFiles.Length == 1)
+			else if(!File.Exists(Application.persistentDataPath + "/QuickSaveB.save"))
 			{
 				name = "QuickSaveB";
 			}
-			else if (quickSaveFiles.Length == 2)
+			else if (!File.Exists(Application.persistentDataPath + "/QuickSaveC.save"))
 			{
 				name = "QuickSaveC";
 			}
@@ -164,7 +164,7 @@ public class SDataSave : SSingleton<SDataSave>
 	{
 		LoadingError = null;
 		string fileName = Application.persistentDataPath + "/" + name + ".save";
-		FileStream fileStream = new FileStream(fileName, FileMode.Open);
+		using FileStream fileStream = new FileStream(fileName, FileMode.Open);
 		BinaryReader reader = new BinaryReader(fileStream);
 
 		// first step: read uncompressed data

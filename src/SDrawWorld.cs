@@ -8,10 +8,10 @@ public class SDrawWorld : SSingleton<SDrawWorld> {
 	protected override void OnUpdate() {
 		SScreenDebug.Inst.BeginFPS("\tSDrawWorld");
 
-		// Visible cell range: one cell of margin below and left, two above and right, clamped to
-		// the grid. The upper margin is larger because the per-cell loops read neighbours at i+1
-		// and j+1 and stop before boundsMax.
-		int2		boundsMin = new int2(Mathf.Max(0, Mathf.FloorToInt(G.m_camMin.x) - 1), Mathf.Max(0, Mathf.FloorToInt(G.m_camMin.y) - 1));
+		// Visible cell range: one cell of margin below and left, two above and right, kept one cell
+		// inside the grid, because the per-cell loops read neighbours at i-1 and j-1 from
+		// boundsMin and at i+1 and j+1 up to boundsMax, which they stop before.
+		int2		boundsMin = new int2(Mathf.Max(1, Mathf.FloorToInt(G.m_camMin.x) - 1), Mathf.Max(1, Mathf.FloorToInt(G.m_camMin.y) - 1));
 		int2		boundsMax = new int2(Mathf.Min(G.m_gs.x - 1, Mathf.FloorToInt(G.m_camMax.x) + 2), Mathf.Min(G.m_gs.y - 1, Mathf.FloorToInt(G.m_camMax.y) + 2));
 		
 		CBackground.DrawBackgrounds(boundsMin, boundsMax);
@@ -159,9 +159,9 @@ public class SDrawWorld : SSingleton<SDrawWorld> {
 	/// particles, held item, head, front arm, then the shield overlay.
 	/// </summary>
 	void		DrawSpecificPlayer(Vector2 pos, CTile anim, float frame) {
-		// Nothing is drawn while a cinematic hides the player or while IsInvinsible is true, which
-		// also blinks the sprite.
-		if (SGame.Cinematic && SGame.CinematicPlayerHidden || G.m_player.IsInvinsible()) {
+		// Nothing is drawn while a cinematic hides the player, nor for 0.2 s of every 0.4 s while
+		// IsInvinsible is true, which blinks the sprite.
+		if (SGame.Cinematic && SGame.CinematicPlayerHidden || G.m_player.IsInvinsible() && Time.time % 0.4f < 0.2f) {
 			return;
 		}
 

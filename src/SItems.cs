@@ -132,29 +132,29 @@ public class SItems : SSingleton<SItems>
 				AddItemToBarIFP(stack, selectIt);
 			}
 		}
-		// This runs for existing stacks too, so gaining any auto-builder sets the progress level
-		// to that tier, even when a lower tier comes later.
-		if (stack.m_item == GItems.autoBuilderMK1)
+		// This runs for existing stacks too; gaining an auto-builder raises the progress level to
+		// its tier, and a lower tier coming later keeps the level reached.
+		if (stack.m_item == GItems.autoBuilderMK1 && GVars.m_autoBuilderLevelBuilt < 1)
 		{
 			GVars.m_autoBuilderLevelBuilt = 1;
 			SDataSteam.SetStat("progress", 1);
 		}
-		else if (stack.m_item == GItems.autoBuilderMK2)
+		else if (stack.m_item == GItems.autoBuilderMK2 && GVars.m_autoBuilderLevelBuilt < 2)
 		{
 			GVars.m_autoBuilderLevelBuilt = 2;
 			SDataSteam.SetStat("progress", 2);
 		}
-		else if (stack.m_item == GItems.autoBuilderMK3)
+		else if (stack.m_item == GItems.autoBuilderMK3 && GVars.m_autoBuilderLevelBuilt < 3)
 		{
 			GVars.m_autoBuilderLevelBuilt = 3;
 			SDataSteam.SetStat("progress", 3);
 		}
-		else if (stack.m_item == GItems.autoBuilderMK4)
+		else if (stack.m_item == GItems.autoBuilderMK4 && GVars.m_autoBuilderLevelBuilt < 4)
 		{
 			GVars.m_autoBuilderLevelBuilt = 4;
 			SDataSteam.SetStat("progress", 4);
 		}
-		else if (stack.m_item == GItems.autoBuilderMK5)
+		else if (stack.m_item == GItems.autoBuilderMK5 && GVars.m_autoBuilderLevelBuilt < 5)
 		{
 			GVars.m_autoBuilderLevelBuilt = 5;
 			SDataSteam.SetStat("progress", 5);
@@ -426,13 +426,12 @@ public class SItems : SSingleton<SItems>
 			GItems.m_itemsList[j].Init();
 		}
 		GRecipeGroups.Init();
-		// The array is indexed by item id, while the reset loop runs over the list index, so the
-		// two only line up where ids start at 0 with no gaps.
+		// The array is indexed by item id.
 		m_itemsPluginData = new CItem_PluginData[GItems.m_itemsById.Count];
 		m_itemsPluginData[0] = default(CItem_PluginData);
 		for (int k = 0; k < GItems.m_itemsList.Count; k++)
 		{
-			m_itemsPluginData[k] = default(CItem_PluginData);
+			m_itemsPluginData[GItems.m_itemsList[k].m_id] = default(CItem_PluginData);
 			if (!(GItems.m_itemsList[k] is CItemCell cItemCell))
 			{
 				continue;

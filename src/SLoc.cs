@@ -48,7 +48,7 @@ public class SLoc : SSingleton<SLoc> // LOC is also a prefix for Lines Of Code b
 				
 			//---------------------------------------------------
 			// Always generates for player controls like Keyboard/M:FORWARD
-			if (forceRegenDynamic || (arg1 != null && !arg1.Equals(m_lastArg1)) || (arg2 != null && !arg2.Equals(m_lastArg2)) || (arg3 != null && !arg3.Equals(m_lastArg3)) || (arg4 != null && !arg4.Equals(m_lastArg4)))
+			if (forceRegenDynamic || !Equals(arg1, m_lastArg1) || !Equals(arg2, m_lastArg2) || !Equals(arg3, m_lastArg3) || !Equals(arg4, m_lastArg4))
 			{
 				m_lastArg1			= arg1;
 				m_lastArg2			= arg2;

@@ -148,9 +148,7 @@ public class SScreenHudWorld : SSingletonScreen<SScreenHudWorld>
 		}
 
 		int2 gridMin = new int2(Mathf.Max(0, Mathf.FloorToInt(G.m_camMin.x) - 1), Mathf.Max(0, Mathf.FloorToInt(G.m_camMin.y) - 1));
-		int2 gridMax = new int2(Mathf.Min(G.m_gs.x - 1, Mathf.FloorToInt(G.m_camMax.x) + 2), Mathf.Min(G.m_gs.y - 1, Mathf.FloorToInt(G.m_camMax.y) + 2));
-		// gridMax is clamped to gs-1 and then used as an exclusive bound, so the last row and
-		// column of the grid are never visited.
+		int2 gridMax = new int2(Mathf.Min(G.m_gs.x, Mathf.FloorToInt(G.m_camMax.x) + 2), Mathf.Min(G.m_gs.y, Mathf.FloorToInt(G.m_camMax.y) + 2));
 		for (int x = gridMin.x; x < gridMax.x; x++)
 		{
 			for (int y = gridMin.y; y < gridMax.y; y++)

@@ -240,9 +240,9 @@ public class SScreenInventory : SSingletonScreen<SScreenInventory>
 			gui.SetXY(42 + 72 * (nbInCategory % nbCols), currentY - 40);
 			gui.SetVisible(true);
 			int n = SSingleton<SItems>.Inst.GetItemBarSlot(stack);
-			// Only the first nine bar slots have a number key to display; other slots show no
+			// The first ten bar slots show their number key (0 for the tenth); other slots show no
 			// shortcut.
-			gui.SetShortcut(n >= 0 && n < 9 ? (n + 1) : -1);
+			gui.SetShortcut(n >= 0 && n <= 9 ? (n + 1) % 10 : -1);
 			gui.m_isHL = (stack == G.m_itemSelected);
 			UpdateGuiItemCooldown(gui);
 

@@ -117,6 +117,7 @@ public class SWorld_WG : SSingleton<SWorld_WG>
             tex.Apply();
 
             byte[] bytes = tex.EncodeToPNG();
+            Object.Destroy(tex);
             System.IO.File.WriteAllBytes(Application.dataPath + "/../SavedScreen.png", bytes);
         }
     }

@@ -56,6 +56,13 @@ namespace GameTests
 			Game.WaitFor(() => SScreenHome.Inst.IsActive(true));
 			int build = int.Parse(Resources.Load<TextAsset>("build_version").text) + 1;
 			Assert.Contains("(build " + build + ")", SScreenHome.Inst.m_txtVersion.m_str.Str);
+			// A button given only a literal text, as the scene gives one, draws it at its text size.
+			CGuiButton link = SScreenHome.Inst.m_txtInfosLink1;
+			link.m_text = "Forum";
+			link.Init(SScreenHome.Inst, Game.Field<CGui>(SScreenHome.Inst, "m_guiRoot"));
+			Game.Step();
+			Assert.Contains(CMesh<CMeshText>.m_dicoMeshLists[SScreenHome.Inst.GetName()].m_meshes, m => m.m_lastFrameDisplayed == Time.frameCount && m.m_textMesh.text == "Forum" && m.m_textMesh.characterSize > 0);
+			link.m_text = string.Empty;
 			Assert.Equal("Menu", Game.Music.clip.name);
 			Assert.True(Game.Music.isPlaying);
 			Game.AssertNoException();
