@@ -65,15 +65,15 @@ public class SDataSave : SSingleton<SDataSave>
 			// The first free name of QuickSaveA/B/C is taken; the '?' wildcard matches exactly one
 			// character, so only QuickSaveA/B/C-style names are reused after that.
 			FileInfo[] quickSaveFiles = GetFilesByDate("QuickSave?.save");
-			if(!File.Exists(Application.persistentDataPath + "/QuickSaveA.save"))
+			if(!Array.Exists(quickSaveFiles, f => f.Name == "QuickSaveA.save"))
 			{
 				name = "QuickSaveA";
 			}
-			else if(!File.Exists(Application.persistentDataPath + "/QuickSaveB.save"))
+			else if(!Array.Exists(quickSaveFiles, f => f.Name == "QuickSaveB.save"))
 			{
 				name = "QuickSaveB";
 			}
-			else if (!File.Exists(Application.persistentDataPath + "/QuickSaveC.save"))
+			else if (!Array.Exists(quickSaveFiles, f => f.Name == "QuickSaveC.save"))
 			{
 				name = "QuickSaveC";
 			}
