@@ -36,7 +36,7 @@ public class CAssetSprite : CAsset<Sprite>
 					// The rect is measured from the top, but Unity measures texture rects from the
 					// bottom. Example: height 256 with y 10 and height 20 gives y 226. The pivot
 					// is centred at 100 pixels per unit.
-					this.m_asset = Sprite.Create(texture2D, new Rect(this.m_spriteRect.x, (float)texture2D.height - this.m_spriteRect.yMax, this.m_spriteRect.width, this.m_spriteRect.height), new Vector2(0.5f, 0.5f), 100f, 0U, SpriteMeshType.FullRect);
+					this.m_asset = Sprite.Create(texture2D, new Rect(this.m_spriteRect.x, texture2D.height - this.m_spriteRect.yMax, this.m_spriteRect.width, this.m_spriteRect.height), new Vector2(0.5f, 0.5f), 100f, 0U, SpriteMeshType.FullRect);
 				}
 				else
 				{

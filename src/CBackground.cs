@@ -45,7 +45,7 @@ public class CBackground
 		Vector2 camPos = G.m_cameraWorld.transform.position;
 		// This is a square covering the wider camera side. Example: ortho size 5 at 16:9 gives
 		// about 17.8 units.
-		Vector2 size = Vector2.one * G.m_cameraWorld.orthographicSize * 2f * Mathf.Max(1f, (float)Screen.width / (float)Screen.height);
+		Vector2 size = Vector2.one * G.m_cameraWorld.orthographicSize * 2f * Mathf.Max(1f, (float)Screen.width / Screen.height);
 		for (int i = 0; i < GBackgrounds.m_backgrounds.Count; i++)
 		{
 			CBackground background = GBackgrounds.m_backgrounds[i];
@@ -53,7 +53,7 @@ public class CBackground
 			{
 				// Drawn only while the visible grid rows overlap the open range from staticYMin to
 				// staticYMax.
-				if ((float)gMax.y > (float)background.m_staticYMin && (float)gMin.y < (float)background.m_staticYMax)
+				if ((float)gMax.y > background.m_staticYMin && (float)gMin.y < background.m_staticYMax)
 				{
 					if (background.m_isStaticMoving)
 					{
@@ -80,7 +80,7 @@ public class CBackground
 		// Wraps x by the cloud width and drifts over time at 2/(1+d/6). A divisor of 8 gives about
 		// 0.86 units/s, and 3 gives about 1.33. C# % keeps the sign, so the result can fall left
 		// of gMin.x.
-		cloudPos.x = (float)gMin.x + (cloudPos.x + G.m_simuTime * 2f / (1f + diviser / 6f) - (float)gMin.x) % cloudSize.x;
+		cloudPos.x = gMin.x + (cloudPos.x + G.m_simuTime * 2f / (1f + diviser / 6f) - gMin.x) % cloudSize.x;
 		Rect cloudRect = new Rect(cloudPos.x - cloudSize.x, cloudPos.y - sprite.pivot.y / sprite.rect.height * cloudSize.y, cloudSize.x * 2f, cloudSize.y);
 		if (camRect.Overlaps(cloudRect))
 		{
@@ -103,12 +103,12 @@ public class CBackground
 		float tileSizeScaled = tileSize / parralaxDiviser;
 		Vector2 origin = position * (1f - 1f / parralaxDiviser);
 		// Covers the grid plus one extra tile on each side.
-		for (int i = -1; i < (float)G.m_gs.x / tileSize + 1f; i++)
+		for (int i = -1; i < G.m_gs.x / tileSize + 1f; i++)
 		{
-			for (int j = -1; j < (float)G.m_gs.y / tileSize + 1f; j++)
+			for (int j = -1; j < G.m_gs.y / tileSize + 1f; j++)
 			{
 				Sprite sprite = null;
-				Vector2 tilePos = new Vector2(origin.x + (float)i * tileSizeScaled, origin.y + (float)j * tileSizeScaled);
+				Vector2 tilePos = new Vector2(origin.x + i * tileSizeScaled, origin.y + j * tileSizeScaled);
 				Rect tileRect = new Rect(tilePos.x, tilePos.y, tileSizeScaled, tileSizeScaled);
 				if (camRect.Overlaps(tileRect))
 				{
@@ -124,7 +124,7 @@ public class CBackground
 								int2 coord = background.m_parralaxCoords[l];
 								// A value of -2 matches any column or row. Later matches overwrite
 								// earlier ones, so the last registered background wins.
-								if (coord.x == i || (int)coord.x == -2)
+								if (coord.x == i || coord.x == -2)
 								{
 									if (coord.y == j || coord.y == -2)
 									{
