@@ -173,7 +173,7 @@ public class CBullet
 					bool isCritical = fromPlayerSide && UnityEngine.Random.value < G.m_player.GetCriticsRate();
 					// Doubled on a critical, minus armor unless the bullet pierces, with a minimum
 					// of 1. Example: 10 critical against armor 5 gives 15.
-					ushort damage = (ushort)Mathf.Max(1f, (float)(this.m_attackDesc.m_damage * ((!isCritical) ? 1 : 2)) - (this.m_desc.m_pierceArmor ? 0f : unit.GetArmor()));
+					ushort damage = (ushort)Mathf.Max(1f, this.m_attackDesc.m_damage * ((!isCritical) ? 1 : 2) - (this.m_desc.m_pierceArmor ? 0f : unit.GetArmor()));
 					unit.Push(SMisc.GetVector(this.m_angle, this.m_attackDesc.m_knockbackTarget));
 					if (unit is CUnitPlayer && !this.m_desc.m_isPhysical)
 					{
@@ -184,7 +184,7 @@ public class CBullet
 						{
 							ushort absorbed = Math.Min(damage, (ushort)shield.m_shieldValue);
 							damage -= absorbed;
-							shield.m_shieldValue = Mathf.Max(0f, shield.m_shieldValue - (float)absorbed);
+							shield.m_shieldValue = Mathf.Max(0f, shield.m_shieldValue - absorbed);
 							shield.m_shieldLastHitTime = G.m_simuTime;
 							// Stored in degrees, pointing back toward the source.
 							shield.m_shieldLastHitAngle = this.m_angle * 57.29578f + 180f;
