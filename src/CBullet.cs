@@ -52,7 +52,7 @@ public class CBullet
 			Vector2 toTarget = GItems.gunZF0.m_zf0target.PosCenter - this.m_pos;
 			// Turns in degrees at 10 × deltaTime, rising to 1.4× once distDone reaches 1. This
 			// uses Time.deltaTime, not the simulation delta.
-			this.m_angle = Mathf.LerpAngle(this.m_angle * 57.29578f, Mathf.Atan2(toTarget.y, toTarget.x) * 57.29578f, 10f * Time.deltaTime * (1f + 0.4f * Mathf.Clamp01(this.m_distDone))) * 0.017453292f;
+			this.m_angle = Mathf.LerpAngle(this.m_angle * Mathf.Rad2Deg, Mathf.Atan2(toTarget.y, toTarget.x) * Mathf.Rad2Deg, 10f * Time.deltaTime * (1f + 0.4f * Mathf.Clamp01(this.m_distDone))) * Mathf.Deg2Rad;
 		}
 		Vector2 pos = this.m_pos;
 		// Speed moves linearly from start to end over the randomized range.
@@ -136,7 +136,7 @@ public class CBullet
 			}
 			// Impact particles spray backward, between 120 and 240 degrees from the direction of
 			// travel.
-			float moveAngle = Mathf.Atan2((this.m_pos - oldPos).y, (this.m_pos - oldPos).x) * 57.29578f;
+			float moveAngle = Mathf.Atan2((this.m_pos - oldPos).y, (this.m_pos - oldPos).x) * Mathf.Rad2Deg;
 			SParticles.weapons_Impact.EmitNb(hitPos, 4, true, 10f, 0.4f, moveAngle + 120f, moveAngle + 240f);
 			// Ground stops every bullet, piercing ones included, at the hit point.
 			this.m_pos = hitPos;
@@ -187,7 +187,7 @@ public class CBullet
 							shield.m_shieldValue = Mathf.Max(0f, shield.m_shieldValue - absorbed);
 							shield.m_shieldLastHitTime = G.m_simuTime;
 							// Stored in degrees, pointing back toward the source.
-							shield.m_shieldLastHitAngle = this.m_angle * 57.29578f + 180f;
+							shield.m_shieldLastHitAngle = this.m_angle * Mathf.Rad2Deg + 180f;
 							SSingletonScreen<SScreenHudWorld>.Inst.AddPopText(SResources.GetCachedText("{1}", absorbed, 0), new Vector2(hitPos.x, unit.GetRectCol().yMax), SScreenHudWorld.PopTextType.Shield);
 						}
 					}
