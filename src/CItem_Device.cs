@@ -278,8 +278,8 @@ public class CItem_Device : CItem
 				
 				//Look for matching items
 				float sqrR = m_customValue * m_customValue;
-				// The square of cells is only a bound; line 250 keeps finds strictly inside the
-				// radius.
+				// The square of cells is only a bound; the distance check below keeps finds strictly
+				// inside the radius.
 				int ceilR = Mathf.CeilToInt( m_customValue );
 				for( int i = -ceilR ; i < ceilR ; i++ )
 				{
