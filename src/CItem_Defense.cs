@@ -59,15 +59,15 @@ public class CItem_Defense : CItemCell
 			{
 				// The four flags test the corners of cell start. A corner counts only when
 				// strictly closer than the range.
-				bool l = ((Vector2)start + new Vector2(-0.5f, +0.5f) - m).sqrMagnitude < range2;	// left up
-                bool r = ((Vector2)start + new Vector2(+0.5f, +0.5f) - m).sqrMagnitude < range2;	// right up
-                bool d = ((Vector2)start + new Vector2(-0.5f, -0.5f) - m).sqrMagnitude < range2;	// left down
-                bool u = ((Vector2)start + new Vector2(+0.5f, -0.5f) - m).sqrMagnitude < range2;	// right down
+				bool leftUp = ((Vector2)start + new Vector2(-0.5f, +0.5f) - m).sqrMagnitude < range2;	// left up
+                bool rightUp = ((Vector2)start + new Vector2(+0.5f, +0.5f) - m).sqrMagnitude < range2;	// right up
+                bool leftDown = ((Vector2)start + new Vector2(-0.5f, -0.5f) - m).sqrMagnitude < range2;	// left down
+                bool rightDown = ((Vector2)start + new Vector2(+0.5f, -0.5f) - m).sqrMagnitude < range2;	// right down
 				// If we have one wall between two cells
-				if (l != r && oldPos != start + int2.up) { newPos = start + int2.up; }          	// up
-				else if (d != u && oldPos != start - int2.up) { newPos = start - int2.up; }     	// down
-				else if (u != r && oldPos != start + int2.right) { newPos = start + int2.right; }	// right
-				else if (d != l && oldPos != start - int2.right) { newPos = start - int2.right; }	// left
+				if (leftUp != rightUp && oldPos != start + int2.up) { newPos = start + int2.up; }          	// up
+				else if (leftDown != rightDown && oldPos != start - int2.up) { newPos = start - int2.up; }     	// down
+				else if (rightDown != rightUp && oldPos != start + int2.right) { newPos = start + int2.right; }	// right
+				else if (leftDown != leftUp && oldPos != start - int2.right) { newPos = start - int2.right; }	// left
 				else { break; }	// end of circle arc
 				// Each step adds two points: start, and a point 0.1% short of newPos.
 				SParticles.gui_line.m_lineRenderer.SetPosition(n++, (Vector3)start);
