@@ -188,16 +188,16 @@ public class CItem_Device : CItem
 						}
 						else
 						{
-							float dist = SWorld.Grid[ x, y ].m_forceX;
+							float force = SWorld.Grid[ x, y ].m_forceX;
 							// Load is |force| / m_forceResist of whichever side is higher. 0.5
 							// shows yellow and 1 or more shows red, because Color.Lerp clamps.
-							float intensityFactor = Mathf.Max( SWorld.Grid[ x, y ].IsContentAddingForces() ? Mathf.Abs( dist ) / ( SWorld.Grid[ x, y ].GetContent() as CItem_Wall ).m_forceResist : 0, SWorld.Grid[ x - 1, y ].IsContentAddingForces() ? Mathf.Abs( dist ) / ( SWorld.Grid[ x - 1, y ].GetContent() as CItem_Wall ).m_forceResist : 0 );
+							float intensityFactor = Mathf.Max( SWorld.Grid[ x, y ].IsContentAddingForces() ? Mathf.Abs( force ) / ( SWorld.Grid[ x, y ].GetContent() as CItem_Wall ).m_forceResist : 0, SWorld.Grid[ x - 1, y ].IsContentAddingForces() ? Mathf.Abs( force ) / ( SWorld.Grid[ x - 1, y ].GetContent() as CItem_Wall ).m_forceResist : 0 );
 							Color color = intensityFactor < 0.5f ? Color.Lerp( Color.green, Color.yellow, intensityFactor * 2f ) : Color.Lerp( Color.yellow, Color.red, intensityFactor * 2f - 1f );
 							
 							// One cell of arrow length stands for 8000 force, so 4000 draws half a
 							// cell. The sign sets the direction, and the head turns 180° when
 							// negative.
-							float w = dist / 8000f;
+							float w = force / 8000f;
 							// A black outline is drawn first, then the coloured bar 0.05 shorter
 							// on top.
 							CMesh<CMeshSprite>.Get( "World" ).Draw( new Vector2( x + w / 2, y + 0.5f ), new Vector2( w, 0.15f ), cSpriteWhite, Color.black, 0, false );
@@ -216,13 +216,13 @@ public class CItem_Device : CItem
 						}
 						else
 						{
-							float dist = SWorld.Grid[ x, y ].m_forceY;
-							float intensityFactor = Mathf.Max( SWorld.Grid[ x, y ].IsContentAddingForces() ? Mathf.Abs( dist ) / ( SWorld.Grid[ x, y ].GetContent() as CItem_Wall ).m_forceResist : 0, SWorld.Grid[ x, y - 1 ].IsContentAddingForces() ? Mathf.Abs( dist ) / ( SWorld.Grid[ x, y - 1 ].GetContent() as CItem_Wall ).m_forceResist : 0 );
+							float force = SWorld.Grid[ x, y ].m_forceY;
+							float intensityFactor = Mathf.Max( SWorld.Grid[ x, y ].IsContentAddingForces() ? Mathf.Abs( force ) / ( SWorld.Grid[ x, y ].GetContent() as CItem_Wall ).m_forceResist : 0, SWorld.Grid[ x, y - 1 ].IsContentAddingForces() ? Mathf.Abs( force ) / ( SWorld.Grid[ x, y - 1 ].GetContent() as CItem_Wall ).m_forceResist : 0 );
 							Color color = intensityFactor < 0.5f ? Color.Lerp( Color.green, Color.yellow, intensityFactor * 2f ) : Color.Lerp( Color.yellow, Color.red, intensityFactor * 2f - 1f );
 							
 							// Same as X on the edge with y-1. The head points 90° for positive and
 							// 270° for negative.
-							float h = dist / 8000f;
+							float h = force / 8000f;
 							CMesh<CMeshSprite>.Get( "World" ).Draw( new Vector2( x + 0.5f, y + h / 2 ), new Vector2( 0.15f, h ), cSpriteWhite, Color.black, 0, false );
 							CMesh<CMeshSprite>.Get( "World" ).Draw( new Vector2( x + 0.5f, y + h / 2 ), new Vector2( 0.1f, Mathf.Max( 0, Mathf.Abs( h ) - 0.05f ) ), cSpriteWhite, color, 0, false );
 							CMesh<CMeshSprite>.Get( "World" ).Draw( new Vector2( x + 0.5f, y + h ), 1, cSprite.Sprite, color, h < 0 ? 270 : 90, false );
