@@ -603,8 +603,8 @@ public class CModeSolo : CMode
         for (int i = 10; i < G.m_gs.x - 10 - period; i += period)
             for (int j = jMin; j < jMax; j += period)
             {
-                int2 xyStart = new int2(i, j) + new int2((float)period * (Vector2.one * 0.5f + UnityEngine.Random.insideUnitCircle * 0.4f));
-                int iLength = (int)UnityEngine.Random.Range(6, 9);
+                int2 xyStart = new int2(i, j) + new int2(period * (Vector2.one * 0.5f + UnityEngine.Random.insideUnitCircle * 0.4f));
+                int iLength = UnityEngine.Random.Range(6, 9);
                 for (int k = 0; k < iLength; k++)
                 {
                     xyStart.x += 1;
