@@ -48,8 +48,8 @@ public class CUDescPlayer : CUDesc
     /// </summary>
     void LoadArmSprites(CTile animNormal, string texture)
     {
-        m_dicoAnimsBackArms[animNormal] = new CTile(animNormal.m_tileIndex.x, animNormal.m_tileIndex.y + 2, animNormal.m_nbImages, (int)animNormal.m_tileSize.y, 128);
-        m_dicoAnimsFrontArms[animNormal] = new CTile(animNormal.m_tileIndex.x, animNormal.m_tileIndex.y + 1, animNormal.m_nbImages, (int)animNormal.m_tileSize.y, 128);
+        m_dicoAnimsBackArms[animNormal] = new CTile(animNormal.m_tileIndex.x, animNormal.m_tileIndex.y + 2, animNormal.m_nbImages, animNormal.m_tileSize.y, 128);
+        m_dicoAnimsFrontArms[animNormal] = new CTile(animNormal.m_tileIndex.x, animNormal.m_tileIndex.y + 1, animNormal.m_nbImages, animNormal.m_tileSize.y, 128);
         LoadTileSprites(m_dicoAnimsBackArms[animNormal], texture);
         LoadTileSprites(m_dicoAnimsFrontArms[animNormal], texture);
     }
