@@ -88,7 +88,7 @@ public class CUnitBoss : CUnitMonster
 		if(m_isAggressive)
 			m_pfDir = m_target.PosCenter - PosCenter;
 		else if(!m_uDescBoss.m_zoneHome.Contains(Pos))
-			m_pfDir = (Vector2)m_uDescBoss.m_zoneHome.center - PosCenter;
+			m_pfDir = m_uDescBoss.m_zoneHome.center - PosCenter;
 	}
 
 	override protected void UpdateAggressivity()

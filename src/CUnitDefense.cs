@@ -340,13 +340,13 @@ public class CUnitDefense : CUnit
                     {
                         // The least healthy block scores best, weighted by the turn needed like in
                         // targeting.
-                        float note = (float)SWorld.Grid[x, y].m_contentHP / (float)item.m_hpMax
+                        float note = (float)SWorld.Grid[x, y].m_contentHP / item.m_hpMax
                             + 0.7f * (Mathf.Abs(Mathf.DeltaAngle(m_angleDeg, Mathf.Atan2(diff.y, diff.x) * Mathf.Rad2Deg)) / 180f);
 
                         if (diff.sqrMagnitude > m_item.m_attack.m_range * m_item.m_attack.m_range)
                             note += 2;
 
-                        float ratio = (float)SWorld.Grid[x, y].m_contentHP / (float)item.m_hpMax;
+                        float ratio = (float)SWorld.Grid[x, y].m_contentHP / item.m_hpMax;
 
                         // Blocks at full HP are never chosen.
                         if (note < minNote && ratio < 1)
