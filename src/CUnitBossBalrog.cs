@@ -31,11 +31,11 @@ public class CUnitBossBalrog : CUnitBoss
 
 	protected override void DrawMonster(Vector2 pos, CTile defaultAnim, float frame, float alpha)
 	{
-		float frame2 = 5f * (Time.time + 10 * GetRand());
-		// Frame2 advances 5 per second, offset per unit. The sprite sits 2.7 up and bobs by 0.05,
+		float animFrame = 5f * (Time.time + 10 * GetRand());
+		// animFrame advances 5 per second, offset per unit. The sprite sits 2.7 up and bobs by 0.05,
 		// but stays still once dead.
-		pos += Vector2.up * (2.7f + 0.05f*Mathf.Cos(Mathf.PI*frame2)*(IsAlive()?1:0));
-		CMesh<CMeshSprite>.Get("Units").DrawTile(defaultAnim, (int)frame2, pos, m_lookingDirection.x < 0, 0, 2, alpha);
+		pos += Vector2.up * (2.7f + 0.05f*Mathf.Cos(Mathf.PI*animFrame)*(IsAlive()?1:0));
+		CMesh<CMeshSprite>.Get("Units").DrawTile(defaultAnim, (int)animFrame, pos, m_lookingDirection.x < 0, 0, 2, alpha);
 	}
 
 	// =============

@@ -38,9 +38,9 @@ public class CUnitBossBird : CUnitBoss
 
 	protected override void DrawMonster(Vector2 pos, CTile defaultAnim, float frame, float alpha)
 	{
-		float frame2 = m_bigFireCooldown * (Time.time + m_bigFireCooldown * GetRand());
-		pos += Vector2.up * (2.3f + 0.05f*Mathf.Cos(Mathf.PI*frame2)*(IsAlive() ? 1 : 0));
-		CMesh<CMeshSprite>.Get("Units").DrawTile(defaultAnim, (int)frame2, pos, m_lookingDirection.x < 0, 0, 2, alpha);
+		float animFrame = m_bigFireCooldown * (Time.time + m_bigFireCooldown * GetRand());
+		pos += Vector2.up * (2.3f + 0.05f*Mathf.Cos(Mathf.PI*animFrame)*(IsAlive() ? 1 : 0));
+		CMesh<CMeshSprite>.Get("Units").DrawTile(defaultAnim, (int)animFrame, pos, m_lookingDirection.x < 0, 0, 2, alpha);
 	}
 
 	// =============

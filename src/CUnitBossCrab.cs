@@ -41,13 +41,13 @@ public class CUnitBossCrab : CUnitBoss
 
     protected override void DrawMonster(Vector2 pos, CTile defaultAnim, float frame, float alpha)
     {
-        // GetRand offsets the phase per instance so several crabs do not bob in sync; val also
-        // picks the animation frame.
-        float val = 5f * (Time.time + 10*GetRand());
+        // GetRand offsets the phase per instance so several crabs do not bob in sync; animFrame
+        // also picks the animation frame.
+        float animFrame = 5f * (Time.time + 10*GetRand());
         // The 0.05 bob is multiplied by zero when dead, so the corpse is drawn at a fixed 2.7
         // offset.
-        pos = pos + Vector2.up * (2.7f + 0.05f * Mathf.Cos(Mathf.PI * val) * (IsAlive() ? 1 : 0));
-        CMesh<CMeshSprite>.Get("Units").DrawTile(defaultAnim, (int)val, pos, m_lookingDirection.x < 0, 0, 2f, alpha);
+        pos = pos + Vector2.up * (2.7f + 0.05f * Mathf.Cos(Mathf.PI * animFrame) * (IsAlive() ? 1 : 0));
+        CMesh<CMeshSprite>.Get("Units").DrawTile(defaultAnim, (int)animFrame, pos, m_lookingDirection.x < 0, 0, 2f, alpha);
     }
 
     protected override void UpdateMoveForces()

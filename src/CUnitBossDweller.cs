@@ -29,9 +29,9 @@ public class CUnitBossDweller : CUnitBoss
 
     protected override void DrawMonster(Vector2 pos, CTile defaultAnim, float frame, float alpha)
     {
-        float val = 5f * (Time.time + 10 * GetRand());
-        pos = pos + Vector2.up * (2.7f + 0.05f * Mathf.Cos(Mathf.PI * val) * (IsAlive() ? 1 : 0));
-        CMesh<CMeshSprite>.Get("Units").DrawTile(defaultAnim, (int)val, pos, m_lookingDirection.x < 0, 0, 2f, alpha);
+        float animFrame = 5f * (Time.time + 10 * GetRand());
+        pos = pos + Vector2.up * (2.7f + 0.05f * Mathf.Cos(Mathf.PI * animFrame) * (IsAlive() ? 1 : 0));
+        CMesh<CMeshSprite>.Get("Units").DrawTile(defaultAnim, (int)animFrame, pos, m_lookingDirection.x < 0, 0, 2f, alpha);
     }
 
     protected override void UpdateMoveForces()
