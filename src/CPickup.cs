@@ -30,7 +30,7 @@ public class CPickup
         // Inside a 2.5 unit radius the pickup homes in, accelerating at 20 units/s² up to 15
         // units/s. It is collected only when it reaches PosFire exactly, which MoveTowards
         // guarantees.
-        if (sqrDist < 2.5f * 2.5f)
+        if (sqrDist < G.m_pickupPickDistance * G.m_pickupPickDistance)
         {
             var speedVal = Mathf.MoveTowards(m_speed.magnitude, 15, 20 * G.m_simuDeltaTime);
             m_speed = (G.m_player.PosFire - m_pos).normalized*speedVal;
