@@ -233,7 +233,7 @@ public  class CUnitPlayer : CUnit
                 {
                     if (m_jumpMode == 0)
                     {                   
-                        GSounds.jump.Play((Vector3)Pos, 0.5f);                   
+                        GSounds.jump.Play(Pos, 0.5f);                   
                         m_jumpStartTime = G.m_simuTime;
                         m_jumpMode++;
 
@@ -289,11 +289,11 @@ public  class CUnitPlayer : CUnit
         // Landing takes precedence over entering water on the same frame.
         if (m_onGround && !m_onGroundLastFrame)
         {
-            GSounds.fall.Play((Vector3)Pos, 1.0f);
+            GSounds.fall.Play(Pos, 1.0f);
         }
         else if (m_isInWater && !m_isInWaterLastFrame)
         {
-            GSounds.fall_water.Play((Vector3)Pos, 0.7f);
+            GSounds.fall_water.Play(Pos, 0.7f);
         }
         
 
@@ -302,7 +302,7 @@ public  class CUnitPlayer : CUnit
 
 	protected override void OnHit(CUnit attacker)
 	{
-        GSounds.hurt.Play((Vector3)Pos, 1.0f);
+        GSounds.hurt.Play(Pos, 1.0f);
 		base.OnHit(attacker);
 	}
 
