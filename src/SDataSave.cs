@@ -143,7 +143,7 @@ public class SDataSave : SSingleton<SDataSave>
 
 		BinaryWriter fileWriter = new BinaryWriter(fileStream);
 		fileWriter.Write("VERSION=".ToCharArray());
-		fileWriter.Write(0.2f);
+		fileWriter.Write(G.m_version);
 		fileWriter.Write(compressedData.Length);
 		fileWriter.Write("Uncompressed Data");
 		fileWriter.Write(compressedData);
