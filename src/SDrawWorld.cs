@@ -391,21 +391,21 @@ public class SDrawWorld : SSingleton<SDrawWorld> {
 						bool	upIsTree = grid[i, j + 1].GetContent() == itemTree;
 						bool	downIsTree = grid[i, j - 1].GetContent() == itemTree;
 						if (upIsTree || downIsTree) {
-							int		condition =
+							int		tileIndex =
 									!upIsTree 	? 0 :
 									!downIsTree 	? 3 :
 									1 + (i * i + j) % 2;
 
 							CTile[]		tiles = grid[i, j].HasDeadPlant() ? itemTree.m_tilesDead : itemTree.m_tilesAlive;
-							if (condition == 1 && tiles[condition] == null) {
-								condition = 2;
+							if (tileIndex == 1 && tiles[tileIndex] == null) {
+								tileIndex = 2;
 							}
-							if (condition == 2 && tiles[condition] == null) {
-								condition = 3;
+							if (tileIndex == 2 && tiles[tileIndex] == null) {
+								tileIndex = 3;
 							}
 
 							CMesh<CMeshQuadLit>.Get("Items").DrawTile(
-								tiles[condition],
+								tiles[tileIndex],
 								0,
 								new Vector2(i + 0.5f, j + 1 + 2.0f / 12),
 								SMisc.GetRandomBool(i, j),
