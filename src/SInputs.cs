@@ -193,19 +193,19 @@ public class SInputs : SSingleton<SInputs>
 
 	protected override void OnInit()
 	{
-		bool flag = false;
+		bool useAzertyDefaults = false;
 		// A stored Azerty value of 0 or more is read only once, because it is then set to -2, and
 		// a later start falls through to the checks below.
 		if (PlayerPrefs.GetInt("Azerty", -1) >= 0)
 		{
-			flag = PlayerPrefs.GetInt("Azerty", -1) == 1;
-			Debug.Log((object)("- Found deprecated Azerty preference. Force to azerty defaults =" + flag));
+			useAzertyDefaults = PlayerPrefs.GetInt("Azerty", -1) == 1;
+			Debug.Log("- Found deprecated Azerty preference. Force to azerty defaults =" + useAzertyDefaults);
 			PlayerPrefs.SetInt("Azerty", -2);
 		}
 		else if (PlayerPrefs.GetInt("Input_Down_0", -1) == -1)
 		{
-			flag = Application.systemLanguage == SystemLanguage.French;
-			Debug.Log((object)("- Keys prefs not yet registered. Force to azerty defaults =" + flag));
+			useAzertyDefaults = Application.systemLanguage == SystemLanguage.French;
+			Debug.Log("- Keys prefs not yet registered. Force to azerty defaults =" + useAzertyDefaults);
 		}
 		else
 		{
@@ -213,7 +213,7 @@ public class SInputs : SSingleton<SInputs>
 		}
 		// The defaults are applied only in the first two branches; after LoadInputs the loaded
 		// keys are kept.
-		if (flag)
+		if (useAzertyDefaults)
 		{
 			SetDefaultInputs();
 		}
