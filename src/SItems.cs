@@ -35,13 +35,12 @@ public class SItems : SSingleton<SItems>
 
 	public static void AddLightningStrike(Vector2 posStart, Vector2 posEnd, bool scaleUniform = true)
 	{
-		LigthningStrike ligthningStrike = new LigthningStrike();
-		ligthningStrike.m_startPos = posStart;
-		ligthningStrike.m_endPos = posEnd;
-		ligthningStrike.m_simuTime = G.m_simuTime;
-		ligthningStrike.m_scaleUniform = scaleUniform;
-		LigthningStrike item = ligthningStrike;
-		SSingleton<SItems>.Inst.m_lightningStrikes.Add(item);
+		LigthningStrike strike = new LigthningStrike();
+		strike.m_startPos = posStart;
+		strike.m_endPos = posEnd;
+		strike.m_simuTime = G.m_simuTime;
+		strike.m_scaleUniform = scaleUniform;
+		SSingleton<SItems>.Inst.m_lightningStrikes.Add(strike);
 	}
 
 	public static CStack GetItemInSlot(int slot)
@@ -256,18 +255,18 @@ public class SItems : SSingleton<SItems>
 
 	public CItem_Device GetBestOfGroupInBar(string group, bool getLowest = false, bool onlyActiveDurationItems = false)
 	{
-		CItem_Device cItem_Device = null;
+		CItem_Device best = null;
 		for (int i = 0; i < G.m_itemsBarStacks.Length; i++)
 		{
-			CItem_Device cItem_Device2 = ((G.m_itemsBarStacks[i] != null) ? (G.m_itemsBarStacks[i].m_item as CItem_Device) : null);
+			CItem_Device device = ((G.m_itemsBarStacks[i] != null) ? (G.m_itemsBarStacks[i].m_item as CItem_Device) : null);
 			// The sign factor flips the comparison, so getLowest keeps the smallest m_customValue.
 			// On ties the first slot found wins.
-			if (cItem_Device2 != null && cItem_Device2.m_groupId == group && (cItem_Device == null || (cItem_Device2.m_customValue - cItem_Device.m_customValue) * (float)((!getLowest) ? 1 : (-1)) > 0f) && (!onlyActiveDurationItems || cItem_Device2.IsDurationItemActive()))
+			if (device != null && device.m_groupId == group && (best == null || (device.m_customValue - best.m_customValue) * ((!getLowest) ? 1 : (-1)) > 0f) && (!onlyActiveDurationItems || device.IsDurationItemActive()))
 			{
-				cItem_Device = cItem_Device2;
+				best = device;
 			}
 		}
-		return cItem_Device;
+		return best;
 	}
 
 	public void CreatePickup(CItem item, float nb, Vector2 pos, bool withSpeed = true)
@@ -276,7 +275,7 @@ public class SItems : SSingleton<SItems>
 		{
 			// A whole count such as 3 creates 3 pickups. A count such as 2.5 creates 3, because
 			// the loop runs while i is below nb.
-			for (int i = 0; (float)i < nb; i++)
+			for (int i = 0; i < nb; i++)
 			{
 				G.m_pickups.Add(new CPickup(item, pos, withSpeed));
 			}
