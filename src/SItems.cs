@@ -352,55 +352,55 @@ public class SItems : SSingleton<SItems>
 
 	public void Load(BinaryReader r, float version)
 	{
-		int num = r.ReadInt32();
+		int nbStacks = r.ReadInt32();
 		G.m_inventoryItems.Clear();
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < nbStacks; i++)
 		{
-			short num2 = r.ReadInt16();
+			short itemId = r.ReadInt16();
 			// These ids are remapped when read, so an older save maps 2710 to 2700 and 2730 to
 			// 2720.
-			if (num2 == 2710)
+			if (itemId == 2710)
 			{
-				num2 = 2700;
+				itemId = 2700;
 			}
-			if (num2 == 2730)
+			if (itemId == 2730)
 			{
-				num2 = 2720;
+				itemId = 2720;
 			}
 			int nb = r.ReadInt32();
 			// Ids with no registered item are skipped, but their count has already been read, so
 			// the stream stays aligned.
-			if (GItems.m_itemsById[num2] != null)
+			if (GItems.m_itemsById[itemId] != null)
 			{
 				// Bar placement is left to the saved slot list that follows.
-				AddToInventory(GItems.m_itemsById[num2], nb, selectIt: false, addItToBarIFP: false);
+				AddToInventory(GItems.m_itemsById[itemId], nb, selectIt: false, addItToBarIFP: false);
 			}
 		}
-		int num3 = r.ReadInt32();
-		int num4 = 0;
+		int nbSlotsSaved = r.ReadInt32();
+		int slot = 0;
 		// Saves older than 0.11 hold 15 slots. Newer saves hold as many as the current bar, and
 		// slots at or beyond the saved count are set to empty.
-		while (num4 < ((version < 0.11f) ? 15 : G.m_itemsBarStacks.Length))
+		while (slot < ((version < 0.11f) ? 15 : G.m_itemsBarStacks.Length))
 		{
-			short num5 = r.ReadInt16();
-			SetItemToBar((num4 < num3 && num5 >= 0) ? GetStack(num5) : null, num4);
-			num4++;
+			short slotItemId = r.ReadInt16();
+			SetItemToBar((slot < nbSlotsSaved && slotItemId >= 0) ? GetStack(slotItemId) : null, slot);
+			slot++;
 		}
 		// A saved selection of -1 loads as no selection.
 		G.m_itemSelected = GetItemInSlot(r.ReadInt32());
-		int num6 = r.ReadInt32();
-		for (int j = 0; j < num6; j++)
+		int nbPickups = r.ReadInt32();
+		for (int j = 0; j < nbPickups; j++)
 		{
-			short num7 = r.ReadInt16();
-			if (num7 == 2710)
+			short pickupItemId = r.ReadInt16();
+			if (pickupItemId == 2710)
 			{
-				num7 = 2700;
+				pickupItemId = 2700;
 			}
-			if (num7 == 2730)
+			if (pickupItemId == 2730)
 			{
-				num7 = 2720;
+				pickupItemId = 2720;
 			}
-			CItem item = GItems.m_itemsById[num7];
+			CItem item = GItems.m_itemsById[pickupItemId];
 			CPickup cPickup = new CPickup(item, new Vector2(r.ReadSingle(), r.ReadSingle()), false);
 			G.m_pickups.Add(cPickup);
 			// The creation time is written after the position, so it is set after construction to
