@@ -455,31 +455,31 @@ public class SItems : SSingleton<SItems>
 		if (G.m_player.IsAlive())
 		{
 			m_closestActivableItemPos = int2.negative;
-			float num = float.MaxValue;
+			float bestScore = float.MaxValue;
 			// The scan covers a 10 by 10 area of cells from -5 to +4 around the player, and only
 			// cells within 2.5 units (6.25 squared) can be chosen.
 			for (int i = -5; i < 5; i++)
 			{
 				for (int j = -5; j < 5; j++)
 				{
-					int2 @int = G.m_player.PosCell + new int2(i, j);
-					if (!SWorld.GridRectM2.Contains(new Vector2(@int.x, @int.y)))
+					int2 cellPos = G.m_player.PosCell + new int2(i, j);
+					if (!SWorld.GridRectM2.Contains(new Vector2(cellPos.x, cellPos.y)))
 					{
 						continue;
 					}
-					CItemCell content = SWorld.Grid[@int.x, @int.y].GetContent();
-					float sqrMagnitude = ((Vector2)@int + 0.5f * Vector2.one - G.m_player.PosCenter).sqrMagnitude;
-					float num2 = (float)@int.x + 0.5f - G.m_player.Pos.x;
+					CItemCell content = SWorld.Grid[cellPos.x, cellPos.y].GetContent();
+					float sqrMagnitude = ((Vector2)cellPos + 0.5f * Vector2.one - G.m_player.PosCenter).sqrMagnitude;
+					float dx = cellPos.x + 0.5f - G.m_player.Pos.x;
 					// Cells behind the direction the player faces get a 1000 penalty, so a cell in
 					// front always wins over any cell behind. The margin of 0.1 lets a cell
 					// centred on the player count as in front.
-					float num3 = sqrMagnitude + (float)((!(G.m_player.IsFacingRight() ? (num2 > -0.1f) : (num2 < 0.1f))) ? 1 : 0) * 1000f;
-					if ((content != null && content.m_isActivable) || GVars.m_shipPos == @int)
+					float score = sqrMagnitude + ((!(G.m_player.IsFacingRight() ? (dx > -0.1f) : (dx < 0.1f))) ? 1 : 0) * 1000f;
+					if ((content != null && content.m_isActivable) || GVars.m_shipPos == cellPos)
 					{
-						if (sqrMagnitude < 6.25f && num3 < num)
+						if (sqrMagnitude < 6.25f && score < bestScore)
 						{
-							num = num3;
-							m_closestActivableItemPos = @int;
+							bestScore = score;
+							m_closestActivableItemPos = cellPos;
 						}
 					}
 				}
@@ -498,17 +498,17 @@ public class SItems : SSingleton<SItems>
 			}
 			CItem_Device bestOfGroupInBar = GetBestOfGroupInBar("Miniaturizor");
 			int2 mouseWorldPosInt = G.m_mouseWorldPosInt;
-			CItemCell content2 = G.m_mouseCell.GetContent();
-			bool flag = false;
+			CItemCell mouseContent = G.m_mouseCell.GetContent();
+			bool isActionContinuing = false;
 			if (SWorld.GridRect.Contains(G.m_mouseWorldPos) && bestOfGroupInBar != null && Input.GetMouseButton(1))
 			{
 				G.m_player.SetItemUsed(bestOfGroupInBar);
-				if (content2 != null || G.m_mouseCell.GetBackwall() != null)
+				if (mouseContent != null || G.m_mouseCell.GetBackwall() != null)
 				{
 					if (((Vector2)mouseWorldPosInt + 0.5f * Vector2.one - G.m_player.PosCenter).magnitude < 3f)
 					{
 						float customValue = bestOfGroupInBar.m_customValue;
-						if (content2 != null && content2.m_hpMax > customValue)
+						if (mouseContent != null && mouseContent.m_hpMax > customValue)
 						{
 							if (SSingletonScreen<SScreenMessages>.Inst.GetNbMessages() == 0)
 							{
@@ -517,53 +517,53 @@ public class SItems : SSingleton<SItems>
 						}
 						else
 						{
-							Color color = ((content2 != null) ? content2.m_mainColor : ((G.m_mouseCell.GetBackwall() != null) ? G.m_mouseCell.GetBackwall().m_mainColor : new Color32(byte.MaxValue, 127, 0, byte.MaxValue)));
+							Color color = ((mouseContent != null) ? mouseContent.m_mainColor : ((G.m_mouseCell.GetBackwall() != null) ? G.m_mouseCell.GetBackwall().m_mainColor : new Color32(byte.MaxValue, 127, 0, byte.MaxValue)));
 							// This counts how many times a 50-per-second tick was crossed during
 							// this step. For example, going from 1.00 to 1.03 seconds gives 51
 							// minus 50, which is 1 particle.
-							int num4 = (int)(GVars.m_simuTimeD * 50.0) - (int)((GVars.m_simuTimeD - (double)G.m_simuDeltaTimeD) * 50.0);
-							SSingleton<SParticles>.Inst.EmitMultiple(num4, new Rect(mouseWorldPosInt.x, mouseWorldPosInt.y, 1f, 1f), 10f, color, SParticles.Type.Miniturizor, default(Rect));
+							int nbParticles = (int)(GVars.m_simuTimeD * 50.0) - (int)((GVars.m_simuTimeD - (double)G.m_simuDeltaTimeD) * 50.0);
+							SSingleton<SParticles>.Inst.EmitMultiple(nbParticles, new Rect(mouseWorldPosInt.x, mouseWorldPosInt.y, 1f, 1f), 10f, color, SParticles.Type.Miniturizor, default(Rect));
 							G.m_player.MakeSound();
 							GSounds.miniaturizor.PlayLoop(G.m_player.Pos);
-							if (content2 != null)
+							if (mouseContent != null)
 							{
 								// The damage is m_customValue per second scaled by the step time,
-								// and flag stays true only while DoDamageToCell returns false.
-								flag = !SSingleton<SWorld>.Inst.DoDamageToCell(mouseWorldPosInt, (ushort)(customValue * 1f * G.m_simuDeltaTime));
+								// and isActionContinuing stays true only while DoDamageToCell returns false.
+								isActionContinuing = !SSingleton<SWorld>.Inst.DoDamageToCell(mouseWorldPosInt, (ushort)(customValue * 1f * G.m_simuDeltaTime));
 							}
-							else if (content2 == null && G.m_mouseCell.GetBackwall() == null && G.m_mouseCell.HasFlag(CCell.Flag_HasWireTop | CCell.Flag_HasWireRight) && m_miniaturizingDuration > 0.5f)
+							else if (mouseContent == null && G.m_mouseCell.GetBackwall() == null && G.m_mouseCell.HasFlag(CCell.Flag_HasWireTop | CCell.Flag_HasWireRight) && m_miniaturizingDuration > 0.5f)
 							{
 								SWorld.Grid[mouseWorldPosInt.x, mouseWorldPosInt.y].SetFlag(CCell.Flag_HasWireRight, flag: false);
 								SWorld.Grid[mouseWorldPosInt.x, mouseWorldPosInt.y].SetFlag(CCell.Flag_HasWireTop, flag: false);
 								SSingleton<SItems>.Inst.AddToInventory(GItems.electricWire);
 							}
-							else if (content2 == null && G.m_mouseCell.GetBackwall() != null && m_miniaturizingDuration > 0.5f)
+							else if (mouseContent == null && G.m_mouseCell.GetBackwall() != null && m_miniaturizingDuration > 0.5f)
 							{
 								SSingleton<SWorld>.Inst.DestroyCell(mouseWorldPosInt, 2, allowShakeScreen: true);
 							}
 							else
 							{
-								flag = true;
+								isActionContinuing = true;
 							}
 						}
 					}
 				}
 			}
-			CItem_Device cItem_Device = GetItemSelected() as CItem_Device;
+			CItem_Device selectedDevice = GetItemSelected() as CItem_Device;
 			// Repairing needs the tool to be selected, not just present in the bar.
-			bestOfGroupInBar = ((cItem_Device != null && cItem_Device.m_groupId == "Miniaturizor") ? cItem_Device : null);
+			bestOfGroupInBar = ((selectedDevice != null && selectedDevice.m_groupId == "Miniaturizor") ? selectedDevice : null);
 			if (SWorld.GridRect.Contains(G.m_mouseWorldPos) && bestOfGroupInBar != null && Input.GetMouseButton(0))
 			{
 				G.m_player.SetItemUsed(bestOfGroupInBar);
-				if (content2 != null && G.m_mouseCell.m_contentHP < content2.m_hpMax && !(content2 is CItem_Material) && ((Vector2)mouseWorldPosInt + 0.5f * Vector2.one - G.m_player.PosCenter).magnitude < 3f)
+				if (mouseContent != null && G.m_mouseCell.m_contentHP < mouseContent.m_hpMax && !(mouseContent is CItem_Material) && ((Vector2)mouseWorldPosInt + 0.5f * Vector2.one - G.m_player.PosCenter).magnitude < 3f)
 				{
-					int num5 = (int)(GVars.m_simuTimeD * 20.0) - (int)((GVars.m_simuTimeD - (double)G.m_simuDeltaTimeD) * 20.0);
-					SSingleton<SParticles>.Inst.EmitMultiple(num5, new Rect(G.m_player.PosFire.x, G.m_player.PosFire.y, 0f, 0f), 10f, content2.m_mainColor, SParticles.Type.Reparator, new Rect((float)mouseWorldPosInt.x + 0.2f, (float)mouseWorldPosInt.y + 0.2f, 0.6f, 0.6f));
+					int nbParticles = (int)(GVars.m_simuTimeD * 20.0) - (int)((GVars.m_simuTimeD - (double)G.m_simuDeltaTimeD) * 20.0);
+					SSingleton<SParticles>.Inst.EmitMultiple(nbParticles, new Rect(G.m_player.PosFire.x, G.m_player.PosFire.y, 0f, 0f), 10f, mouseContent.m_mainColor, SParticles.Type.Reparator, new Rect(mouseWorldPosInt.x + 0.2f, mouseWorldPosInt.y + 0.2f, 0.6f, 0.6f));
 					// The first 0.2 s of aiming only charges up. After that, each step repairs a
 					// fixed amount of 0.12 times m_customValue, which does not depend on the step
 					// time.
-					flag = m_miniaturizingDuration <= 0.2f;
-					if (!flag)
+					isActionContinuing = m_miniaturizingDuration <= 0.2f;
+					if (!isActionContinuing)
 					{
 						SSingleton<SWorld>.Inst.RepairCell(mouseWorldPosInt, (ushort)(bestOfGroupInBar.m_customValue * 0.6f * 0.2f));
 					}
@@ -571,12 +571,12 @@ public class SItems : SSingleton<SItems>
 			}
 			// The timer resets to 0 on any step without a continuing action, and it also counts a
 			// digging action followed by a repair action in one step.
-			m_miniaturizingDuration = ((!flag) ? 0f : (m_miniaturizingDuration + G.m_simuDeltaTime));
+			m_miniaturizingDuration = ((!isActionContinuing) ? 0f : (m_miniaturizingDuration + G.m_simuDeltaTime));
 		}
 		for (int l = 0; l < G.m_pickups.Count; l++)
 		{
-			bool num6 = G.m_pickups[l].Update();
-			if (!num6)
+			bool isAlive = G.m_pickups[l].Update();
+			if (!isAlive)
 			{
 				// Finished pickups are set to null and removed after the loop, so indexes do not
 				// shift during iteration.
@@ -586,7 +586,7 @@ public class SItems : SSingleton<SItems>
 		G.m_pickups.RemoveAll((CPickup x) => x == null);
 		for (int m = 0; m < m_lightningStrikes.Count; m++)
 		{
-			if (G.m_simuTime > m_lightningStrikes[m].m_simuTime + 0.5f)
+			if (G.m_simuTime > m_lightningStrikes[m].m_simuTime + LigthningStrike.Duration)
 			{
 				m_lightningStrikes[m] = null;
 			}
