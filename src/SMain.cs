@@ -205,7 +205,7 @@ public class SMain : SSingletonMono<SMain>
 		{
 			// Heat is clamped to 1.2 and scaled to 12 steps. For example, heating 0.6 gives index
 			// 6, or 19 during cooldown.
-			newCursorIndex				= (curWeapon.IsInCooldown() ? 13 : 0) + Mathf.RoundToInt(Mathf.Clamp01(curWeapon.m_heating/1.2f) * 12);
+			newCursorIndex				= (curWeapon.IsInCooldown() ? 13 : 0) + Mathf.RoundToInt(Mathf.Clamp01(curWeapon.m_heating/SItems.HEATING_MAX) * 12);
 		}
 		if (m_cursorIndex != newCursorIndex)
 		{
