@@ -204,7 +204,7 @@ public class SGame : SSingleton<SGame>
             cinematicEndStartTime = G.m_simuTime;
             // The rocket starts at the nearby activable item; the inventory screen is opened with
             // false.
-            cinematicEndRocketPos = (Vector2)SSingleton<SItems>.Inst.GetCloseActivableItemPos();
+            cinematicEndRocketPos = SSingleton<SItems>.Inst.GetCloseActivableItemPos();
 
             SSingletonScreen<SScreenInventory>.Inst.Open(false);
         }
@@ -532,7 +532,7 @@ public class SGame : SSingleton<SGame>
                 cinematicEndStartTime = float.MinValue;
 
                 GSounds.rocketCinematic.Stop();
-                GSounds.rocketExplosion.Play((Vector3)G.m_player.Pos, 10);
+                GSounds.rocketExplosion.Play(G.m_player.Pos, 10);
 
                 for (int i = 0; i < 7; i++) {
                     SParticles.common_Explosion.EmitNb(cinematicEndRocketPos + new Vector2(0.5f, 0.5f - i), 50, false, 30, 0.4f);
