@@ -164,7 +164,7 @@ public class SScreenHudWorld : SSingletonScreen<SScreenHudWorld>
 					if (SWorld.Grid[x, y].m_contentHP == item.m_hpMax)
 						continue;
 					
-					hpRatio = (float)SWorld.Grid[x, y].m_contentHP / (float)item.m_hpMax;
+					hpRatio = (float)SWorld.Grid[x, y].m_contentHP / item.m_hpMax;
 					itemSize = Vector2.one;
 					Vector2 pos = new Vector2(x + 0.5f, y + itemSize.y + 0.1f);
 					CMesh<CMeshSprite>.Get("Units").Draw(pos, new Vector2(itemSize.x + 0.04f, 0.15f), SMain.Inst.m_spriteWhite, Color.black);

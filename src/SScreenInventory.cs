@@ -64,7 +64,7 @@ public class SScreenInventory : SSingletonScreen<SScreenInventory>
 	{
 		// The bar always has 17 slots at 72 gui units apart; OnPostUpdate and G.m_itemsBarStacks
 		// are indexed with the same count.
-		for (int i = 0; i < 17; i++)
+		for (int i = 0; i < G.m_itemsBarNb; i++)
 		{
 			CGuiItem b = new CGuiItem(this, m_guiItemsBar, EAnchor.LowerLeft, 44 + 72 * i, 44, EAnchor.Center);
 			b.m_bmpAdditionnal.m_sprite = m_spItemCooldown;
@@ -138,7 +138,7 @@ public class SScreenInventory : SSingletonScreen<SScreenInventory>
 		//	Draw weapon heating
 		if (!m_inventoryHidden)
 		{
-			for (int i = 0; i < 17; i++)
+			for (int i = 0; i < G.m_itemsBarNb; i++)
 			{
 				CStack stack = G.m_itemsBarStacks[i];
 				CItem_Weapon weapon = stack == null ? null : stack.m_item as CItem_Weapon;
@@ -239,10 +239,10 @@ public class SScreenInventory : SSingletonScreen<SScreenInventory>
 			gui.SetStack(stack, true, true);
 			gui.SetXY(42 + 72 * (nbInCategory % nbCols), currentY - 40);
 			gui.SetVisible(true);
-			int n = SSingleton<SItems>.Inst.GetItemBarSlot(stack);
+			int barSlot = SSingleton<SItems>.Inst.GetItemBarSlot(stack);
 			// The first ten bar slots show their number key (0 for the tenth); other slots show no
 			// shortcut.
-			gui.SetShortcut(n >= 0 && n <= 9 ? (n + 1) % 10 : -1);
+			gui.SetShortcut(barSlot >= 0 && barSlot <= 9 ? (barSlot + 1) % 10 : -1);
 			gui.m_isHL = (stack == G.m_itemSelected);
 			UpdateGuiItemCooldown(gui);
 
@@ -306,7 +306,7 @@ public class SScreenInventory : SSingletonScreen<SScreenInventory>
 		int rot = (int)(100f * Input.GetAxis("Mouse ScrollWheel"));
 		if (!m_isOpen && !SScreenCrafting.Inst.IsOpen() && rot != 0)
 		{
-			int indexS = (int)SItems.GetSlotSelected();
+			int indexS = SItems.GetSlotSelected();
 			CStack result = null;
 			// Starts at offset 1 to skip the current slot and wraps around; if every other slot is
 			// empty the selection becomes null.
@@ -578,8 +578,8 @@ public class SScreenInventory : SSingletonScreen<SScreenInventory>
 			if ((fromDragging && Input.GetMouseButtonUp(0))
 			|| (!fromDragging && Input.GetMouseButton(0)))
 			{
-				bool hasToRemoveFromInventory = SSingleton<SItems>.Inst.RemoveFromInventory(itemCell, 1);
-				if (hasToRemoveFromInventory)
+				bool removedFromInventory = SSingleton<SItems>.Inst.RemoveFromInventory(itemCell, 1);
+				if (removedFromInventory)
 				{
 					CItem_Wall existingWall = SWorld.Grid[p.x, p.y].GetContent() as CItem_Wall;
 					// wall is only dereferenced when an existing wall was found, which assumes
