@@ -67,16 +67,16 @@ public class SShipAI : SSingleton<SShipAI>
 
         // Takes the step matching the stored id and the first listed step with a larger id. That
         // is the next step only if the list is in ascending order.
-        for (int stepId = 0;  stepId < m_steps.Count;  stepId++)
+        for (int i = 0;  i < m_steps.Count;  i++)
         {
-            if (m_steps[stepId].m_stepId == GVars.m_shipAiStepId)
+            if (m_steps[i].m_stepId == GVars.m_shipAiStepId)
             {
-                stepCurrent = m_steps[stepId];
+                stepCurrent = m_steps[i];
             }
 
-            if (m_steps[stepId].m_stepId > GVars.m_shipAiStepId)
+            if (m_steps[i].m_stepId > GVars.m_shipAiStepId)
             {
-                stepNext = m_steps[stepId];
+                stepNext = m_steps[i];
                 break;
             }
         }

@@ -72,14 +72,14 @@ public class SUnits_SpawnPool
 
         // Select
         CUDesc choice = null;
-        float  val = UnityEngine.Random.value * tot;
+        float  roll = UnityEngine.Random.value * tot;
         float  cur = 0;
         foreach (var kvp in m_dicoParams)
         {
             if (!kvp.Value.m_spawn)
                 continue;
             cur += kvp.Value.m_proba;
-            if (cur >= val)
+            if (cur >= roll)
             {
                 choice = kvp.Key;
                 break;
