@@ -297,7 +297,7 @@ public class SWorld : SSingleton<SWorld>
 	{
 		CItemCell content = GetCellContent(p);
 		if (content != null)
-			Grid[p.x, p.y].m_contentHP = (ushort)Math.Min(Grid[p.x, p.y].m_contentHP + amount, (int)content.m_hpMax);
+			Grid[p.x, p.y].m_contentHP = (ushort)Math.Min(Grid[p.x, p.y].m_contentHP + amount, content.m_hpMax);
 	}
 
 	// Called before SetContent puts newWall in place of oldWall: the old wall comes back as a pickup.

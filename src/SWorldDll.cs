@@ -354,12 +354,12 @@ public class SWorldDll : SSingleton<SWorldDll> {
 			}
 
 			//	create plant
-			SSingleton<SWorld>.Inst.SetContent(i, j + 1, (CItemCell)potentialPlant);
+			SSingleton<SWorld>.Inst.SetContent(i, j + 1, potentialPlant);
 
 			if (isTree) {
 				//	need to create full tree at start of game
 				if (initialSimu == true && grid[i, j+2].GetContent() == null) {
-					SSingleton<SWorld>.Inst.SetContent(i, j + 2, (CItemCell)potentialPlant);
+					SSingleton<SWorld>.Inst.SetContent(i, j + 2, potentialPlant);
 				} else {
 					// A freshly sprouted tree starts at a third of its max HP; growing its second
 					// cell restores full HP.
@@ -406,7 +406,7 @@ public class SWorldDll : SSingleton<SWorldDll> {
 					int minVal = SMisc.GetRandomBool(i, j) ? 1 : 0;
 					if (j0 <= (plant as CItem_Tree).m_heightMax - minVal && grid[i, j+j0].GetContent() == null && grid[i-1, j+j0].GetContent() == null && grid[i+1, j+j0].GetContent() == null) {
 						if (j0 < 2 + minVal || (grid[i-2, j+j0].GetContent() == null && grid[i+2, j+j0].GetContent() == null)) {
-							SSingleton<SWorld>.Inst.SetContent(i, j + j0, (CItemCell)plant);
+							SSingleton<SWorld>.Inst.SetContent(i, j + j0, plant);
 							if (j0 == 1) {
 								grid[i, j].m_contentHP = plant.m_hpMax;
 							}
@@ -493,7 +493,7 @@ public class SWorldDll : SSingleton<SWorldDll> {
 
 			if (level == 7) {
 				if (SWorld.Grid[i, j].m_contentId == 0) {
-					SSingleton<SWorld>.Inst.SetContent(new int2(i, j), (CItemCell)(isHeart ? GItems.organicRockHeart : GItems.organicRock));
+					SSingleton<SWorld>.Inst.SetContent(new int2(i, j), isHeart ? GItems.organicRockHeart : GItems.organicRock);
 				} else {
 					// A non-empty cell at level 7 is damaged instead, so regrowth pushes other
 					// content out.
