@@ -13,7 +13,7 @@ public class SWorld_PF : SSingleton<SWorld_PF>
     int2 m_cellStartPos;
     int2 m_cellEndPos;
     int2 m_pPos;
-    CUnitMonster m_m;
+    CUnitMonster m_monster;
     float m_dps;
 
     OpenList m_openMap = new OpenList();
@@ -32,7 +32,7 @@ public class SWorld_PF : SSingleton<SWorld_PF>
         {
             return int2.negative;
         }
-        m_m = m;
+        m_monster = m;
         m_dps = m.UDescMonster.m_attackDesc.GetDPS();
         m_pfCount++;
 
@@ -76,11 +76,11 @@ public class SWorld_PF : SSingleton<SWorld_PF>
 
             // Fish, birds and wall crawlers move freely in all four directions, while every other
             // unit follows the ground rules in the else branch.
-            if (m_m is CUnitFish || m_m is CUnitBird || m_m is CUnitWall)
+            if (m_monster is CUnitFish || m_monster is CUnitBird || m_monster is CUnitWall)
             {
                 // A fish cell with water below 0.4 is closed but never expanded, so a fish cannot
                 // path out of water.
-                if (m_m is CUnitFish && SWorld.Grid[m_pPos.x, m_pPos.y].m_water < 0.4f)
+                if (m_monster is CUnitFish && SWorld.Grid[m_pPos.x, m_pPos.y].m_water < 0.4f)
                 {
                     continue;
                 }
@@ -96,10 +96,10 @@ public class SWorld_PF : SSingleton<SWorld_PF>
 
                 // Wall crawlers may cut a diagonal when either neighbouring side is open; fish and
                 // birds need both sides open so they never squeeze between two blocks.
-                if ((m_m is CUnitWall) ? (r || u) : (r && u)) { AddMove(new int2(1, 1), 1.414213f); }
-                if ((m_m is CUnitWall) ? (u || l) : (u && l)) { AddMove(new int2(-1, 1), 1.414213f); }
-                if ((m_m is CUnitWall) ? (l || d) : (l && d)) { AddMove(new int2(-1, -1), 1.414213f); }
-                if ((m_m is CUnitWall) ? (d || r) : (d && r)) { AddMove(new int2(1, -1), 1.414213f); }
+                if ((m_monster is CUnitWall) ? (r || u) : (r && u)) { AddMove(new int2(1, 1), 1.414213f); }
+                if ((m_monster is CUnitWall) ? (u || l) : (u && l)) { AddMove(new int2(-1, 1), 1.414213f); }
+                if ((m_monster is CUnitWall) ? (l || d) : (l && d)) { AddMove(new int2(-1, -1), 1.414213f); }
+                if ((m_monster is CUnitWall) ? (d || r) : (d && r)) { AddMove(new int2(1, -1), 1.414213f); }
             }
             else
             {
@@ -110,7 +110,7 @@ public class SWorld_PF : SSingleton<SWorld_PF>
 
                 // Ground units may only step straight down while in water or when standing on a
                 // platform; otherwise descending happens through the fall loop in AddMove.
-                if (m_m is CUnitGround && m_m.IsInWater() || SWorld.Grid[m_pPos.x, m_pPos.y - 1].IsContentPlatform())
+                if (m_monster is CUnitGround && m_monster.IsInWater() || SWorld.Grid[m_pPos.x, m_pPos.y - 1].IsContentPlatform())
                 {
                     AddMove(-int2.up, 1);
                 }
@@ -149,7 +149,7 @@ public class SWorld_PF : SSingleton<SWorld_PF>
         int2 newPos = m_pPos + move;
         // A wall crawler can only enter a cell with background surface or backwall, or one next to
         // a solid block.
-        if (m_m is CUnitWall && 
+        if (m_monster is CUnitWall && 
             !SWorld.Grid[newPos.x, newPos.y].HasBgSurfaceOrBackwall() &&
             !SWorld.Grid[newPos.x - 1, newPos.y].IsContentBlock() &&
             !SWorld.Grid[newPos.x + 1, newPos.y].IsContentBlock() &&
@@ -159,7 +159,7 @@ public class SWorld_PF : SSingleton<SWorld_PF>
             return;
         }
 
-        if (m_m is CUnitFish && !SWorld.Grid[newPos.x, newPos.y].IsPassable())
+        if (m_monster is CUnitFish && !SWorld.Grid[newPos.x, newPos.y].IsPassable())
         {
             return;
         }
@@ -169,7 +169,7 @@ public class SWorld_PF : SSingleton<SWorld_PF>
             return;
         }
 
-        if (!(m_m is CUnitBird) && !(m_m is CUnitFish) && !(m_m is CUnitWall) && SWorld.Grid[newPos.x, newPos.y].IsPassable())
+        if (!(m_monster is CUnitBird) && !(m_monster is CUnitFish) && !(m_monster is CUnitWall) && SWorld.Grid[newPos.x, newPos.y].IsPassable())
         {
             // Ground units that land in an open cell drop by up to 10 cells until the cell below
             // is a block or platform, so a node ends up where the unit would actually come to
@@ -230,10 +230,9 @@ public class SWorld_PF : SSingleton<SWorld_PF>
     /// </summary>
     float GetMoveCost(int2 newPos, float moveDist)
     {
-        float res = SWorld.GetCellLocal(m_pPos.x, m_pPos.y).m_pfG + 
-            moveDist / m_m.UDesc.m_speedMax +  
+        return SWorld.GetCellLocal(m_pPos.x, m_pPos.y).m_pfG + 
+            moveDist / m_monster.UDesc.m_speedMax +  
             (SWorld.Grid[newPos.x, newPos.y].IsPassable() ? 0 : SWorld.Grid[newPos.x, newPos.y].m_contentHP / m_dps);
-        return res;
     }
 
     /// <summary>
