@@ -338,7 +338,7 @@ public class SScreenInventory : SSingletonScreen<SScreenInventory>
 
 	private void UpdateDrag()
 	{
-		m_guiDrag.m_bmpItem.m_scale = 0.55f;
+		m_guiDrag.m_bmpItem.m_scale = G.m_itemsGuiScale;
 		m_guiDrag.m_isHL = false;
 		if (m_drag == Drag.No)
 		{
@@ -514,7 +514,7 @@ public class SScreenInventory : SSingletonScreen<SScreenInventory>
 
 		// Only near the player
 		Vector2 dPlayer = p + Vector2.one * 0.5f - G.m_player.PosCenter;
-		if (dPlayer.magnitude > 3.5f)
+		if (dPlayer.magnitude > G.m_distPlaceItem)
 		{
 			return;
 		}
