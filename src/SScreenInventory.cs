@@ -307,14 +307,14 @@ public class SScreenInventory : SSingletonScreen<SScreenInventory>
 		if (!m_isOpen && !SScreenCrafting.Inst.IsOpen() && rot != 0)
 		{
 			int indexS = SItems.GetSlotSelected();
-			CStack result = null;
+			CStack nextSelected = null;
 			// Starts at offset 1 to skip the current slot and wraps around; if every other slot is
 			// empty the selection becomes null.
-			for (int i = 1; i < m_guiBarItems.Count && result == null; i++)
+			for (int i = 1; i < m_guiBarItems.Count && nextSelected == null; i++)
 			{
-				result = SItems.GetItemInSlot(SMisc.Modulo(indexS + (rot > 0 ? -i : i), m_guiBarItems.Count));
+				nextSelected = SItems.GetItemInSlot(SMisc.Modulo(indexS + (rot > 0 ? -i : i), m_guiBarItems.Count));
 			}
-			G.m_itemSelected = result;
+			G.m_itemSelected = nextSelected;
 		}
 		if (SInputs.lastSelection.IsKeyDown())
 		{

@@ -479,10 +479,10 @@ public class SWorldDll : SSingleton<SWorldDll> {
 			}
 
 			//	regenerate organic rock
-			CItem item = isHeart ? GItems.organicRockHeart : GItems.organicRock;
+			CItem rock = isHeart ? GItems.organicRockHeart : GItems.organicRock;
 			// Regrowth needs a direct neighbour of the same kind, so rock spreads only from
 			// existing rock.
-			if (SWorld.Grid[i+1, j].GetContent() != item && SWorld.Grid[i-1, j].GetContent() != item && SWorld.Grid[i, j+1].GetContent() != item && SWorld.Grid[i, j-1].GetContent() != item) {
+			if (SWorld.Grid[i+1, j].GetContent() != rock && SWorld.Grid[i-1, j].GetContent() != rock && SWorld.Grid[i, j+1].GetContent() != rock && SWorld.Grid[i, j-1].GetContent() != rock) {
 				return;
 			}
 
