@@ -294,15 +294,15 @@ namespace GameTests
 				Assert.Same(GItems.flashLight, SItems.Inst.GetItemSelected());
 				Game.Press(KeyCode.X);
 				Assert.Same(GItems.potionHp, SItems.Inst.GetItemSelected());
-				int b = SItems.GetSlotSelected();
-				CStack previous = Enumerable.Range(1, 16).Select(i => G.m_itemsBarStacks[SMisc.Modulo(b - i, 17)]).First(s => s != null);
+				int selected = SItems.GetSlotSelected();
+				CStack previous = Enumerable.Range(1, 16).Select(i => G.m_itemsBarStacks[SMisc.Modulo(selected - i, G.m_itemsBarNb)]).First(s => s != null);
 				foreach (float wheel in new[] { 0.1f, -0.1f })
 				{
 					Input.SetScrollWheel(wheel);
 					Game.Step();
 					Input.SetScrollWheel(0);
 					Game.Step();
-					Assert.Same(wheel > 0 ? previous : G.m_itemsBarStacks[b], G.m_itemSelected);
+					Assert.Same(wheel > 0 ? previous : G.m_itemsBarStacks[selected], G.m_itemSelected);
 				}
 
 				// From the stock to an empty bar slot, and back.
