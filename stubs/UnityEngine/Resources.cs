@@ -104,8 +104,8 @@ namespace UnityEngine
 
 		static Texture2D LoadTexture(string path, string file)
 		{
-			if (s_cache.TryGetValue((path, typeof(Texture2D)), out Object c) && c != null)
-				return (Texture2D)c;
+			if (s_cache.TryGetValue((path, typeof(Texture2D)), out Object cached) && cached != null)
+				return (Texture2D)cached;
 			int w = 1, h = 1;
 			byte[] head = new byte[24];
 			using (FileStream fs = File.OpenRead(file))
