@@ -120,7 +120,7 @@ public class CUnitMonster : CUnit
 			return;
 		}
 		float dist = (p.PosCenter - PosCenter).magnitude;
-		if (p.IsInvinsible())
+		if (p.IsInvisible())
 			m_isAggressive = m_isAggressive && dist < G.m_distAggressiveSilence;
 		else if (m_isAggressive)
 			m_isAggressive = m_isNightSpawn || dist < G.m_distStopFollowing;

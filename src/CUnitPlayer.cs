@@ -95,7 +95,7 @@ public  class CUnitPlayer : CUnit
         m_lastTimeMadeSound = G.m_simuTime;
     }
 
-    public bool IsInvinsible()
+    public bool IsInvisible()
     {
         CItem_Device itemDevice = SSingleton<SItems>.Inst.GetBestOfGroupInBar("Invisibility");
         return itemDevice != null && itemDevice.IsDurationItemActive();

@@ -160,8 +160,8 @@ public class SDrawWorld : SSingleton<SDrawWorld> {
 	/// </summary>
 	void		DrawSpecificPlayer(Vector2 pos, CTile anim, float frame) {
 		// Nothing is drawn while a cinematic hides the player, nor for 0.2 s of every 0.4 s while
-		// IsInvinsible is true, which blinks the sprite.
-		if (SGame.Cinematic && SGame.CinematicPlayerHidden || G.m_player.IsInvinsible() && Time.time % 0.4f < 0.2f) {
+		// IsInvisible is true, which blinks the sprite.
+		if (SGame.Cinematic && SGame.CinematicPlayerHidden || G.m_player.IsInvisible() && Time.time % 0.4f < 0.2f) {
 			return;
 		}
 

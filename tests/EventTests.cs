@@ -187,16 +187,16 @@ namespace GameTests
 			// Invisibility: hidden until the player makes a sound; the player's body blinks.
 			InBar(GItems.invisibilityDevice, 1, 3);
 			Use(3);
-			Assert.True(p.IsInvinsible());
+			Assert.True(p.IsInvisible());
 			int shown = 0;
 			for (int i = 0; i < 24; i++, Game.Step())
 				shown += Drawn<CMeshSprite>("Units", m => ((Vector2)m.m_go.transform.position - p.Pos - Vector2.up * 0.5f).sqrMagnitude < 0.001f) ? 1 : 0;
 			Assert.InRange(shown, 1, 23);
 			p.MakeSound();
 			Game.Step(2);
-			Assert.False(p.IsInvinsible());
+			Assert.False(p.IsInvisible());
 			Use(3);
-			Assert.False(p.IsInvinsible());
+			Assert.False(p.IsInvisible());
 
 			Clear(c.x + 2, c.y, c.x + 3, c.y + 1);
 			Game.AssertNoException();
