@@ -239,7 +239,7 @@ public class CModeSolo : CMode
         CreateIslands(m_islandsLeft, m_islandsRight, 717, m_islandsYMax, 33);
 
         //Skyland
-        CreateSkylands(50, m_surfaceToDirtBottom, 940, m_skylandSurfaceTop, 20);
+        CreateSkylands(50, 700, 940, m_skylandSurfaceTop, 20);
 
         //Granit
         CreateVeins(GItems.uranium, m_granitToCrystalTop, m_seeCeilingBottom, 64, 2.0f, 1.5f, GItems.granit);

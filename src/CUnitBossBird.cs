@@ -7,10 +7,6 @@ public class CUnitBossBird : CUnitBoss
 	// DATAS
 	// =======
 	public const int m_bigFireNb = 20;
-	/// <summary>
-	/// This value is also used for animation speed, random phase, burst spread centre and aim
-	/// distance, so changing it changes all of those.
-	/// </summary>
 	public const float m_bigFireCooldown = 10;
 	
 	public int m_bigFireNbLeft = 0; // 0 is not firing
@@ -38,7 +34,7 @@ public class CUnitBossBird : CUnitBoss
 
 	protected override void DrawMonster(Vector2 pos, CTile defaultAnim, float frame, float alpha)
 	{
-		float animFrame = m_bigFireCooldown * (Time.time + m_bigFireCooldown * GetRand());
+		float animFrame = 10f * (Time.time + 10f * GetRand());
 		pos += Vector2.up * (2.3f + 0.05f*Mathf.Cos(Mathf.PI*animFrame)*(IsAlive() ? 1 : 0));
 		CMesh<CMeshSprite>.Get("Units").DrawTile(defaultAnim, (int)animFrame, pos, m_lookingDirection.x < 0, 0, 2, alpha);
 	}
@@ -53,9 +49,8 @@ public class CUnitBossBird : CUnitBoss
 
 		float flapForce = m_pfDir.y > 0f ? 58 : 42;
 		flapForce += m_speed.y < 0f ? 5 : -5;
-		// m_bigFireNb (20) also acts here as the push that corrects a fast fall.
-		flapForce += m_speed.y < -3f ? m_bigFireNb : m_speed.y > 3f ? -20 : 0;
-		flapForce += (G.m_simuTime + m_bigFireCooldown * m_rand) % 0.2f < 0.1f ? 13 : -13;
+		flapForce += m_speed.y < -3f ? 20 : m_speed.y > 3f ? -20 : 0;
+		flapForce += (G.m_simuTime + 10f * m_rand) % 0.2f < 0.1f ? 13 : -13;
 		m_forces.y += flapForce * G.m_simuDeltaTime; // fly
 
 		if (m_pfDir.x > 0.05f && m_speed.x < m_uDesc.m_speedMax) // go right
@@ -101,11 +96,11 @@ public class CUnitBossBird : CUnitBoss
 			// The count runs 19 to 0, so the aim sweeps from +0.9 to -1.0 rad against the player,
 			// or +0.09 to -0.1 against a defense. The aim point is placed 10 units along that
 			// angle.
-			float targetRadianDir = Mathf.Atan2(targetDir.y, targetDir.x) + (m_bigFireNbLeft - m_bigFireCooldown) * (target is CUnitDefense ? 0.01f : 0.1f);
+			float targetRadianDir = Mathf.Atan2(targetDir.y, targetDir.x) + (m_bigFireNbLeft - 10f) * (target is CUnitDefense ? 0.01f : 0.1f);
 
 			// fire explicit target
 			if(attackDesc.m_bulletDesc != null && attackDesc.m_nbAttacks > 0)
-				SBullets.Inst.FireBullet(attackDesc, this, PosFire, PosFire + SMisc.GetVector(targetRadianDir, m_bigFireCooldown));
+				SBullets.Inst.FireBullet(attackDesc, this, PosFire, PosFire + SMisc.GetVector(targetRadianDir, 10f));
 		}
 	}
 }

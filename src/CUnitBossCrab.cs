@@ -119,9 +119,8 @@ public class CUnitBossCrab : CUnitBoss
             m_lastCollisionBlock != int2.negative && m_speed.magnitude < 1)
         {
             m_lastFireTime = G.m_simuTime;
-            // Wall damage reuses m_screamNbMonsters as a multiplier: with m_damage 4 the block
-            // takes 60. The cast to ushort truncates the fraction.
-            float dmg = attackDesc.m_damage * m_screamNbMonsters;
+            // With m_damage 4 the block takes 60. The cast to ushort truncates the fraction.
+            float dmg = attackDesc.m_damage * 15;
 
             GSounds.bossCrab.Play(PosCenter);
 

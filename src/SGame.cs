@@ -328,8 +328,7 @@ public class SGame : SSingleton<SGame>
 
         cinematicIntroStartTime = G.m_simuTime;
 
-        // CloudRadius is 100, used here as 100% on the loading bar.
-        SSingletonScreen<SScreenLoading>.Inst.Refresh(CloudRadius);
+        SSingletonScreen<SScreenLoading>.Inst.Refresh(100);
         yield return null;
 
 
@@ -370,7 +369,7 @@ public class SGame : SSingleton<SGame>
             G.m_isPaused = false;
         }
         else {
-            SSingletonScreen<SScreenLoading>.Inst.Refresh(CloudRadius);
+            SSingletonScreen<SScreenLoading>.Inst.Refresh(100);
             yield return null;
 
             // auto deactivate screen

@@ -215,8 +215,8 @@ public class SScreenInventory : SSingletonScreen<SScreenInventory>
 				{
 					m_txtTypes[indexText1].m_str.Set(SLoc.GetText(item.m_categoryId), ":");
 				}
-				// Title sits 82 units above the current row position (nbCols plus 72).
-				m_txtTypes[indexText1].m_y = currentY - nbCols - 72;
+				// Title sits 82 units above the current row position.
+				m_txtTypes[indexText1].m_y = currentY - 82;
 				m_txtTypes[indexText1].SetVisible(true);
 				indexText1++;
 				currentY -= 50;

@@ -147,7 +147,7 @@ public class SWorldDll : SSingleton<SWorldDll> {
 							SWorld.Grid[p.x, p.y].SetDeadPlant(true);
 						}
 					} else if (item is CItem_Wall) {
-						SSingleton<SWorld>.Inst.DoDamageToCell(p, m_plantUpdatePeriod, 2, true);
+						SSingleton<SWorld>.Inst.DoDamageToCell(p, 20, 2, true);
 					} else if (item is CItem_Mineral) {
 						SSingleton<SWorld>.Inst.DoDamageToCell(p, 1, 2);
 						// Below half health the mineral loses its grass and stops burning.
@@ -156,7 +156,7 @@ public class SWorldDll : SSingleton<SWorldDll> {
 							SWorld.Grid[p.x, p.y].SetFlag(CCell.Flag_IsBurning, false);
 						}
 					} else {
-						SSingleton<SWorld>.Inst.DoDamageToCell(p, m_plantUpdatePeriod, 2);
+						SSingleton<SWorld>.Inst.DoDamageToCell(p, 20, 2);
 					}
 				}
 			}
