@@ -180,9 +180,9 @@ public class CUnitDefense : CUnit
             else if (!lowBat)
             {
                 // Idle sweep: the turret drifts one way then the other over a cycle of about 21 s.
-                float sin = Mathf.Cos(G.m_simuTime * 0.3f);
+                float sweep = Mathf.Cos(G.m_simuTime * 0.3f);
 
-                m_angleDeg = Mathf.MoveTowardsAngle(m_angleDeg, sin < 0 ? m_angleDeg - 1 : m_angleDeg + 1, G.m_simuDeltaTime * 60 * Mathf.Abs(sin));
+                m_angleDeg = Mathf.MoveTowardsAngle(m_angleDeg, sweep < 0 ? m_angleDeg - 1 : m_angleDeg + 1, G.m_simuDeltaTime * 60 * Mathf.Abs(sweep));
             }
 
             // If low battery, lower the turret
